@@ -171,7 +171,6 @@ namespace Labs.Games.RGC.Components
                             Life -= 50;
                             if (Life < 0)
                             {
-                                RGC.ScoreManager.AddDifficultyAdjustedScore(this.Score);
                                 Kaboom(this);
                                 this.Enabled = false;
                                 this.Visible = false;
@@ -272,6 +271,8 @@ namespace Labs.Games.RGC.Components
             Scale = Vector3.One * 10f;
             steerageAngle = RGC.Rnd.NextDouble() * MathHelper.TwoPi;
             PassiveTarget = passiveTarget;
+            // Life starts at zero, as for a new swarmer: the first bolt takes it below zero.
+            Life = 0;
 
             Score = 150;
         }

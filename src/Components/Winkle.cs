@@ -137,7 +137,7 @@ namespace Labs.Games.RGC.Components
             {
                 if (lb.Enabled)
                     //note that we are computing AbsolutePosition
-                    if (this.BoundingSphere.Contains(lb.AbsolutePosition) == ContainmentType.Intersects)
+                    if (this.BoundingSphere.Contains(lb.AbsolutePosition) == ContainmentType.Contains)
                 {
                     Life -= 1;
                     lb.HasCollided = true;
@@ -201,7 +201,7 @@ namespace Labs.Games.RGC.Components
             {
                 foreach (PlasmaSphereEntity ple in this.RGC.SmartBombRenderer.PlasmaSpheres)
                 {
-                    if (ple.BoundingSphere.Contains(AbsolutePosition) == ContainmentType.Intersects)
+                    if (ple.BoundingSphere.Contains(AbsolutePosition) == ContainmentType.Contains)
                     {
                         Life -= 50;
                     }
@@ -211,8 +211,6 @@ namespace Labs.Games.RGC.Components
             // the same frame.
             if (Life <= 0 && Enabled)
             {
-                // Kaboom below also adds this.Score, so the score is credited twice for each kill.
-                this.RGC.ScoreManager.AddDifficultyAdjustedScore(this.Score);
                 Kaboom(this);
                 Enabled = false;
                 Visible = false;
