@@ -4,6 +4,7 @@ using System.Linq;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using Labs.Games.RGC.Entity;
 
 namespace Labs.Games.RGC.Components
 {

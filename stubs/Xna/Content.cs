@@ -52,7 +52,11 @@ namespace Microsoft.Xna.Framework.Content
         {
             string key = string.Join("/", FileResolver.Segments(assetName)).ToLowerInvariant();
             object cached;
-            if (loaded.TryGetValue(key, out cached)) return (T)cached;
+            if (loaded.TryGetValue(key, out cached))
+            {
+                if (cached is T) return (T)cached;
+                throw new ContentLoadException("Error loading \"" + assetName + "\". File contains " + cached.GetType() + " but trying to load as " + typeof(T) + ".");
+            }
 
             string file = FileResolver.Find(Path.Combine(RootDirectory ?? "", assetName + ".xnb"));
             if (file == null) throw new ContentLoadException("Error loading \"" + assetName + "\". File not found.");

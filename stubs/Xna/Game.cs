@@ -84,14 +84,14 @@ namespace Microsoft.Xna.Framework
     {
         // XNA's fixed step: 166667 ticks (1/60 s rounded to a tick); totals are frame count x step.
         static readonly TimeSpan Step = TimeSpan.FromTicks(166667);
-        bool exitRequested, started;
+        bool exitRequested, componentsInitialized;
         readonly HashSet<IGameComponent> initialized = new HashSet<IGameComponent>();
 
         public Game()
         {
             Services = new GameServiceContainer();
             Components = new GameComponentCollection();
-            Components.Added = c => { if (started) InitializeComponent(c); };
+            Components.Added = c => { if (componentsInitialized) InitializeComponent(c); };
             Content = new ContentManager(Services);
             Window = new GameWindow();
         }
@@ -121,7 +121,6 @@ namespace Microsoft.Xna.Framework
             FrameRecorder.Reset();
             exitRequested = false;
             Initialize();
-            started = true;
             long frame = 0;
             foreach (InputScript.Frame f in frames)
             {
@@ -147,6 +146,7 @@ namespace Microsoft.Xna.Framework
         protected virtual void Initialize()
         {
             for (int i = 0; i < Components.Count; i++) InitializeComponent(Components[i]);
+            componentsInitialized = true;
             LoadContent();
         }
 

@@ -13,9 +13,7 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum BlendFunction { Add = 1, Subtract, ReverseSubtract, Min, Max }
     public enum BufferUsage { None = 0, WriteOnly = 8, Points = 64 }
     [Flags] public enum ColorWriteChannels { None = 0, Red = 1, Green = 2, Blue = 4, Alpha = 8, All = 15 }
-    public enum CompareFunction { Never = 1, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
     public enum CullMode { None = 1, CullClockwiseFace, CullCounterClockwiseFace }
-    public enum FillMode { Point = 1, WireFrame, Solid }
     public enum DeviceType { Hardware = 1, Reference, NullReference }
     public enum IndexElementSize { SixteenBits, ThirtyTwoBits }
     public enum MultiSampleType { None, NonMaskable, TwoSamples, ThreeSamples, FourSamples, FiveSamples, SixSamples, SevenSamples, EightSamples }
@@ -28,7 +26,6 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum SpriteSortMode { Deferred, Immediate, Texture, BackToFront, FrontToBack }
     public enum SurfaceFormat { Unknown = -1, Color = 1, Bgr32, Bgra5551, Bgr565, Single, HalfVector4, Vector4, Depth24Stencil8 }
     public enum TextureAddressMode { Wrap = 1, Mirror, Clamp, Border, MirrorOnce }
-    public enum TextureFilter { None, Point, Linear, Anisotropic }
     [Flags] public enum TextureUsage { None = 0, AutoGenerateMipMap = 1024, Linear = 1073741824, Tiled = -2147483648 }
     public enum VertexElementFormat { Single, Vector2, Vector3, Vector4, Color, Byte4, Short2, Short4, Rgba32, NormalizedShort2, NormalizedShort4, HalfVector2 = 15, HalfVector4, Unused }
     public enum VertexElementMethod { Default, UV = 4, LookUp, LookUpPresampled }
@@ -84,22 +81,15 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public bool AlphaBlendEnable { get; set; }
         public bool AlphaTestEnable { get; set; }
-        public CompareFunction AlphaFunction { get; set; } = CompareFunction.Always;
-        public int ReferenceAlpha { get; set; }
         public bool DepthBufferEnable { get; set; } = true;
         public bool DepthBufferWriteEnable { get; set; } = true;
-        public CompareFunction DepthBufferFunction { get; set; } = CompareFunction.LessEqual;
         public CullMode CullMode { get; set; } = CullMode.CullCounterClockwiseFace;
-        public FillMode FillMode { get; set; } = FillMode.Solid;
         public ColorWriteChannels ColorWriteChannels { get; set; } = ColorWriteChannels.All;
         public Blend SourceBlend { get; set; } = Blend.One;
         public Blend DestinationBlend { get; set; } = Blend.Zero;
         public Blend AlphaSourceBlend { get; set; } = Blend.One;
         public Blend AlphaDestinationBlend { get; set; } = Blend.Zero;
         public BlendFunction BlendFunction { get; set; } = BlendFunction.Add;
-        public BlendFunction AlphaBlendOperation { get; set; } = BlendFunction.Add;
-        public bool SeparateAlphaBlendEnabled { get; set; }
-        public bool PointSpriteEnable { get; set; }
 
         internal RenderState Clone() { return (RenderState)MemberwiseClone(); }
         internal void CopyFrom(RenderState s)
@@ -112,10 +102,6 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public TextureAddressMode AddressU { get; set; } = TextureAddressMode.Wrap;
         public TextureAddressMode AddressV { get; set; } = TextureAddressMode.Wrap;
-        public TextureAddressMode AddressW { get; set; } = TextureAddressMode.Wrap;
-        public TextureFilter MagFilter { get; set; } = TextureFilter.Point;
-        public TextureFilter MinFilter { get; set; } = TextureFilter.Point;
-        public TextureFilter MipFilter { get; set; } = TextureFilter.None;
     }
 
     public class SamplerStateCollection
@@ -138,14 +124,6 @@ namespace Microsoft.Xna.Framework.Graphics
             Vector4 v = Vector4.Transform(new Vector4(source, 1f), world * view * projection);
             v /= v.W;
             return new Vector3((v.X + 1f) * 0.5f * Width + X, (1f - v.Y) * 0.5f * Height + Y, v.Z * (MaxDepth - MinDepth) + MinDepth);
-        }
-
-        public Vector3 Unproject(Vector3 source, Matrix projection, Matrix view, Matrix world)
-        {
-            Matrix inv = Matrix.Invert(world * view * projection);
-            Vector4 v = new Vector4((source.X - X) / Width * 2f - 1f, 1f - (source.Y - Y) / Height * 2f, (source.Z - MinDepth) / (MaxDepth - MinDepth), 1f);
-            v = Vector4.Transform(v, inv);
-            return new Vector3(v.X / v.W, v.Y / v.W, v.Z / v.W);
         }
     }
 
@@ -221,10 +199,10 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetRenderTarget(int index, RenderTarget2D target)
         {
             targets[index] = target;
-            RenderTarget2D rt = target ?? targets[0] as RenderTarget2D;
-            int w = rt != null ? rt.Width : PresentationParameters.BackBufferWidth;
-            int h = rt != null ? rt.Height : PresentationParameters.BackBufferHeight;
-            if (index == 0) Viewport = new Viewport { Width = w, Height = h, MinDepth = 0f, MaxDepth = 1f };
+            if (index != 0) return;
+            int w = target != null ? target.Width : PresentationParameters.BackBufferWidth;
+            int h = target != null ? target.Height : PresentationParameters.BackBufferHeight;
+            Viewport = new Viewport { Width = w, Height = h, MinDepth = 0f, MaxDepth = 1f };
         }
         public RenderTarget GetRenderTarget(int index) { return targets[index]; }
 
@@ -458,7 +436,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public void Begin() { }
         public void Begin(SaveStateMode saveStateMode) { }
         public void End() { }
-        public void CommitChanges() { }
     }
 
     public class BasicDirectionalLight
@@ -489,9 +466,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public float SpecularPower { get; set; } = 16f;
         public Vector3 AmbientLightColor { get; set; } = Vector3.Zero;
         public bool FogEnabled { get; set; }
-        public float FogStart { get; set; }
-        public float FogEnd { get; set; } = 1f;
-        public Vector3 FogColor { get; set; }
         public bool LightingEnabled { get; set; }
         public bool VertexColorEnabled { get; set; }
         public bool TextureEnabled { get; set; }
@@ -630,7 +604,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements) { GraphicsDevice = graphicsDevice; Elements = elements; }
         public GraphicsDevice GraphicsDevice { get; private set; }
         internal VertexElement[] Elements { get; private set; }
-        public VertexElement[] GetVertexElements() { return (VertexElement[])Elements.Clone(); }
     }
 
     internal static class VE
