@@ -1,0 +1,199 @@
+using System;
+using Microsoft.Xna.Framework;
+using Labs.Games.RGC.Components;
+using Labs.Games.RGC.Entity;
+using Xunit;
+
+namespace Labs.Games.RGC.Tests
+{
+    /// <summary>
+    /// The player's rail gun through the game: a new game starts in play, the script drives the
+    /// pad, and a probe component looks at (or pokes) the game once a frame before the gun's
+    /// own update.
+    /// </summary>
+    public class PlayerTests
+    {
+        /// <summary>
+        /// Runs a callback each frame. Shielded keeps the shield up, so stray enemy fire and
+        /// pods cost no lives in tests that are not about hits.
+        /// </summary>
+        class Probe : GameComponent
+        {
+            readonly RailGunCharlie rgc;
+            readonly Action<RailGunCharlie, int> onFrame;
+            int frame;
+            public bool Shielded;
+
+            public Probe(RailGunCharlie game, Action<RailGunCharlie, int> onFrame) : base(game)
+            {
+                rgc = game;
+                this.onFrame = onFrame;
+                Shielded = true;
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                frame++;
+                if (Shielded && rgc.CharlieShield != null)
+                {
+                    rgc.CharlieShield.Alpha = 1f;
+                }
+                if (onFrame != null)
+                {
+                    onFrame(rgc, frame);
+                }
+            }
+        }
+
+        static string Play(string script, Action<RailGunCharlie, int> onFrame, bool shielded, out RailGunCharlie game)
+        {
+            return GameRunner.Run(script, GameRunner.NewSaveRoot(), g =>
+            {
+                Probe probe = new Probe(g, onFrame);
+                probe.Shielded = shielded;
+                g.Components.Add(probe);
+            }, out game);
+        }
+
+        static string Play(string script, Action<RailGunCharlie, int> onFrame, out RailGunCharlie game)
+        {
+            return Play(script, onFrame, true, out game);
+        }
+
+        [Fact]
+        public void NewGameShowsThreeLivesAndThreeSmartBombs()
+        {
+            RailGunCharlie game;
+            string output = Play("30\nshot\n", null, out game);
+
+            Assert.Contains("LIVES 3", output);
+            Assert.Contains("SMART BOMBS 3", output);
+            Assert.Equal(0, game.ScoreManager.Score);
+        }
+
+        [Fact]
+        public void LeftStickDrivesThePlayerOverThePlanet()
+        {
+            Vector2 start = Vector2.Zero;
+            RailGunCharlie game;
+            Play("30\n90 LeftThumbstickUp\n", (g, f) => { if (f == 30) start = g.PlayerRailGun.PositionXY; }, out game);
+
+            // Heading 0 runs along -X of PositionXY.
+            Assert.True(start.X - game.PlayerRailGun.PositionXY.X > 0.02f, "moved " + (start.X - game.PlayerRailGun.PositionXY.X));
+        }
+
+        [Fact]
+        public void TheCameraFollowsBehindTheGunLookingAlongIt()
+        {
+            RailGunCharlie game;
+            Play("150\n60 LeftThumbstickLeft LeftThumbstickUp\n", null, out game);
+
+            RailGun gun = game.PlayerRailGun;
+            CameraProcessor camera = game.CameraProcessor;
+            Vector3 forward = Vector3.Normalize(Vector3.TransformNormal(Vector3.Forward, gun.OrientationToPlanet));
+            float distance = Vector3.Distance(camera.CameraPosition, gun.AbsolutePosition);
+            Assert.InRange(distance, 500f, 800f);
+            Assert.True(Vector3.Dot(gun.AbsolutePosition - camera.CameraPosition, forward) > 0f);
+            Assert.True(Vector3.Dot(camera.CameraLookAt - gun.AbsolutePosition, forward) > 0f);
+            // The gun is in front of the view (negative Z in view space).
+            Assert.True(Vector3.Transform(gun.AbsolutePosition, game.MatrixContainer.ViewMatrix).Z < 0f);
+        }
+
+        [Fact]
+        public void TriggerFiresBoltsThatFlyAndExpire()
+        {
+            int mostInFlight = 0;
+            float vibro = 0f;
+            RailGunCharlie game;
+            Play("30\n30 RightTrigger\n120\n", (g, f) =>
+            {
+                mostInFlight = Math.Max(mostInFlight, g.PlayerRailGun.LaserBolts.FindAll(lb => lb.Enabled).Count);
+                if (f == 60)
+                {
+                    vibro = g.PlayerRailGun.VibroAmount;
+                }
+            }, out game);
+
+            Assert.True(mostInFlight >= 4, "bolts in flight " + mostInFlight);
+            Assert.True(vibro > 0f);
+            Assert.Equal(0f, game.PlayerRailGun.VibroAmount);
+            Assert.DoesNotContain(game.PlayerRailGun.LaserBolts, lb => lb.Enabled);
+        }
+
+        [Fact]
+        public void BFiresASmartBombOnlyWhileThereAreAny()
+        {
+            RailGunCharlie game;
+            string output = Play("30\n5 B\n5\n5 B\n5\n5 B\n5\n5 B\n5\nshot\n", null, out game);
+
+            Assert.Equal(0, game.PlayerRailGun.SmartBombs);
+            Assert.Equal(3, game.SmartBombRenderer.PlasmaSpheres.Count);
+            Assert.Contains("SMART BOMBS 0", output);
+        }
+
+        [Fact]
+        public void AHitFlashesTheShieldAndCostsOneLife()
+        {
+            int before = -1, after = -1, afterSecond = -1;
+            bool shieldShown = false;
+            RailGunCharlie game;
+            Play("120\n", (g, f) =>
+            {
+                if (before < 0 && f > 60 && !g.CharlieShield.Visible)
+                {
+                    before = g.PlayerRailGun.Lives;
+                    g.PlayerRailGun.HitSomething();
+                    after = g.PlayerRailGun.Lives;
+                    shieldShown = g.CharlieShield.Visible && g.CharlieShield.Alpha == 1f;
+                    g.PlayerRailGun.HitSomething();
+                    afterSecond = g.PlayerRailGun.Lives;
+                }
+            }, false, out game);
+
+            Assert.Equal(before - 1, after);
+            Assert.True(shieldShown);
+            // The shield still up absorbs a second hit.
+            Assert.Equal(after, afterSecond);
+        }
+
+        [Fact]
+        public void LosingTheLastLifeEndsTheGame()
+        {
+            RailGunCharlie game;
+            Play("360\n", (g, f) =>
+            {
+                if (f > 60 && !g.CharlieShield.Visible && g.PlayerRailGun.Lives > 0)
+                {
+                    g.PlayerRailGun.HitSomething();
+                }
+            }, false, out game);
+
+            Assert.Equal(0, game.PlayerRailGun.Lives);
+            Assert.False(game.PlayerRailGun.Enabled);
+            Assert.Equal(RailGunCharlie.GameStates.GameOver, game.GameState);
+        }
+
+        [Fact]
+        public void TenThousandPointsAddALifeAndASmartBomb()
+        {
+            RailGunCharlie game;
+            string output = Play("30\n300\nshot\n", (g, f) => { if (f == 30) g.ScoreManager.Score = 10000; }, out game);
+
+            Assert.Equal(4, game.PlayerRailGun.Lives);
+            Assert.Equal(4, game.PlayerRailGun.SmartBombs);
+            Assert.Contains("LIVES 4", output);
+        }
+
+        [Fact]
+        public void RadarNamesNearbyEntitiesOnlyWhileHudLabelsIsOn()
+        {
+            RailGunCharlie game;
+            string on = Play("60\nshot\n", null, out game);
+            string off = GameRunner.Run("60\nshot\n", GameRunner.NewSaveRoot(), g => g.Options.HudLabels.BoolValue = false, out game);
+
+            Assert.Contains("] Gyro", on);
+            Assert.DoesNotContain("] Gyro", off);
+            Assert.Contains("LIVES 3", off);
+        }
+    }
+}
