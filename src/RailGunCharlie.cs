@@ -275,6 +275,7 @@ namespace Labs.Games.RGC
             if (state == GameStates.LevelComplete)
             {
                 LevelManager.StartLevel(LevelManager.Level + 1);
+                PlayerRailGun.NewLevel();
                 GameState = GameStates.Playing;
             }
             bool playing = GameState == GameStates.Playing;

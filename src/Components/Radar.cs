@@ -42,17 +42,17 @@ namespace Labs.Games.RGC.Components
         /// <summary>
         /// Entities shown; their renderers remove and re-add them to keep one entry each.
         /// </summary>
-        public List<GameEntity> GameEntities { get; set; }
+        public List<GameEntity> GameEntities { get; private set; }
 
         /// <summary>
         /// Top left of the radar on the screen.
         /// </summary>
-        public Vector2 Position { get; set; }
+        public Vector2 Position { get; private set; }
 
         /// <summary>
         /// Colour of blips that must catch the eye, such as a lander carrying off a pod.
         /// </summary>
-        public Color ColourHighLight { get; set; }
+        public Color ColourHighLight { get; private set; }
         #endregion
         /* ------------------------------------------------- */
         #region Initialisation and Loading
@@ -152,12 +152,18 @@ namespace Labs.Games.RGC.Components
             // The gun itself at the centre.
             spriteBatch.Draw(dot, centre, null, Color.White, 0f, new Vector2(dot.Width, dot.Height) * 0.5f, DOT_SIZE / Math.Max(1, dot.Width), SpriteEffects.None, 0f);
 
-            Vector2 text = Position + HUD_TEXT;
-            spriteBatch.DrawString(RGC.ScoreFont, "LIVES " + player.Lives, text, textColour, 0f, Vector2.Zero, 0.6f, SpriteEffects.None, 1f);
-            spriteBatch.DrawString(RGC.ScoreFont, "SMART BOMBS " + player.SmartBombs, text + new Vector2(0f, HUD_LINE), textColour, 0f, Vector2.Zero, 0.6f, SpriteEffects.None, 1f);
+            // Centred under the score, as ScoreManager centres it.
+            DrawHudLine("LIVES " + player.Lives, Position + HUD_TEXT, textColour);
+            DrawHudLine("SMART BOMBS " + player.SmartBombs, Position + HUD_TEXT + new Vector2(0f, HUD_LINE), textColour);
             spriteBatch.End();
 
             base.Draw(gameTime);
+        }
+
+        private void DrawHudLine(string text, Vector2 place, Color colour)
+        {
+            Vector2 centre = RGC.ScoreFont.MeasureString(text) * 0.5f;
+            spriteBatch.DrawString(RGC.ScoreFont, text, place, colour, 0f, centre, 0.6f, SpriteEffects.None, 1f);
         }
         #endregion
     }

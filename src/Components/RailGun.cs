@@ -71,22 +71,29 @@ namespace Labs.Games.RGC.Components
         /// <summary>
         /// The player's bolts; enemies test them for hits and set HasCollided.
         /// </summary>
-        public List<LaserBolt> LaserBolts { get; set; }
+        public List<LaserBolt> LaserBolts { get; private set; }
 
+        /// <summary>
+        /// Lives left; ScoreManager adds one every 10000 points.
+        /// </summary>
         public int Lives { get; set; }
+
+        /// <summary>
+        /// Smart bombs left for B; ScoreManager adds one every 10000 points.
+        /// </summary>
         public int SmartBombs { get; set; }
 
         /// <summary>
         /// Rises while the gun fires and dies away after; MatrixContainer shakes the camera by it
         /// and the game pad rumbles with it while the Vibration option is on.
         /// </summary>
-        public float VibroAmount { get; set; }
+        public float VibroAmount { get; private set; }
 
         /// <summary>
         /// Set by Y: the camera sits on the gun instead of behind it, and the shake uses the raw
         /// amplitude.
         /// </summary>
-        public bool CameraToggle { get; set; }
+        public bool CameraToggle { get; private set; }
 
         /// <summary>
         /// The entity that enemies chase: the gun itself.
@@ -111,7 +118,6 @@ namespace Labs.Games.RGC.Components
         {
             LaserBolts = new List<LaserBolt>(BOLT_COUNT);
             BoundingSphereRadius = BOUNDING_RADIUS;
-            Name = "Rail Gun Charlie";
         }
 
         /// <summary>

@@ -100,6 +100,26 @@ namespace Labs.Games.RGC.Tests
         }
 
         [Fact]
+        public void RightStickTiltsTheViewTheWayInvertSays()
+        {
+            RailGunCharlie game;
+            Play("30\n30 RightThumbstickUp\n", null, out game);
+            float inverted = LookHeight(game);
+            GameRunner.Run("30\n30 RightThumbstickUp\n", GameRunner.NewSaveRoot(), g => g.Options.Invert.BoolValue = false, out game);
+            float straight = LookHeight(game);
+
+            Assert.True(inverted < 0f, "inverted " + inverted);
+            Assert.True(straight > 0f, "straight " + straight);
+        }
+
+        static float LookHeight(RailGunCharlie game)
+        {
+            RailGun gun = game.PlayerRailGun;
+            Vector3 up = Vector3.Normalize(Vector3.TransformNormal(Vector3.Up, gun.OrientationToPlanet));
+            return Vector3.Dot(game.CameraProcessor.CameraTargetLookAt - gun.AbsolutePosition, up);
+        }
+
+        [Fact]
         public void TriggerFiresBoltsThatFlyAndExpire()
         {
             int mostInFlight = 0;
@@ -182,6 +202,28 @@ namespace Labs.Games.RGC.Tests
             Assert.Equal(4, game.PlayerRailGun.Lives);
             Assert.Equal(4, game.PlayerRailGun.SmartBombs);
             Assert.Contains("LIVES 4", output);
+        }
+
+        [Fact]
+        public void TheGunHandsItsShadowOverOnceAFrame()
+        {
+            int most = 0;
+            RailGunCharlie game;
+            GameRunner.Run("60\n", GameRunner.NewSaveRoot(), g =>
+            {
+                // After every other update, before the frame is drawn.
+                Probe probe = new Probe(g, (r, f) =>
+                {
+                    r.PlayerRailGun.AddShadow(r.PlayerRailGun.SurfaceOrientationToPlanet);
+                    System.Collections.Generic.List<GameEntity> shadows = (System.Collections.Generic.List<GameEntity>)typeof(ShadowRenderer)
+                        .GetField("Shadows", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(r.ShadowRenderer);
+                    most = Math.Max(most, shadows.FindAll(e => e == r.PlayerRailGun).Count);
+                });
+                probe.UpdateOrder = int.MaxValue;
+                g.Components.Add(probe);
+            }, out game);
+
+            Assert.Equal(1, most);
         }
 
         [Fact]
