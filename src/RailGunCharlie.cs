@@ -258,6 +258,14 @@ namespace Labs.Games.RGC
         }
 
         /// <summary>
+        /// The player's last life is gone.
+        /// </summary>
+        public void GameOver()
+        {
+            ChangeGameState(GameStates.GameOver);
+        }
+
+        /// <summary>
         /// Runs what a state needs once on entering it, then fades the screen back down.
         /// </summary>
         private void EnterGameState(GameStates state)
@@ -267,6 +275,7 @@ namespace Labs.Games.RGC
             if (state == GameStates.LevelComplete)
             {
                 LevelManager.StartLevel(LevelManager.Level + 1);
+                PlayerRailGun.NewLevel();
                 GameState = GameStates.Playing;
             }
             bool playing = GameState == GameStates.Playing;
