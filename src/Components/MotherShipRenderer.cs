@@ -18,7 +18,6 @@ namespace Labs.Games.RGC.Components
         #endregion
         /* ------------------------------------------------- */
         #region Properties
-        public Planetoid AssociatedPlanetoid { get; set; }
         public Model MotherShipModel { get; set; }
         public RailGunCharlie RGC { get; set; }
 
@@ -37,7 +36,7 @@ namespace Labs.Games.RGC.Components
         /// <summary>
         /// Disables every mothership, returning it to the pool.
         /// </summary>
-        public void ResetMotherShips()
+        public void Reset()
         {
             foreach (MotherShip ms in MotherShips)
             {
@@ -48,7 +47,8 @@ namespace Labs.Games.RGC.Components
         }
 
         /// <summary>
-        /// Brings in a mothership over a surface position; null when all SIZE are in use.
+        /// Brings in a mothership over a surface position of the game's planet; null when all SIZE
+        /// are in use.
         /// </summary>
         public MotherShip SpawnMotherShip(Vector2 positionXY)
         {
@@ -64,7 +64,7 @@ namespace Labs.Games.RGC.Components
 
             if (mother != null)
             {
-                mother.Reset(positionXY, AssociatedPlanetoid);
+                mother.Reset(positionXY, RGC.Planet);
                 mother.RadarSprite = DefaultRadarSprite;
                 mother.RadarColour = Color.Magenta;
                 mother.RadarSpriteOrientates = true;
@@ -76,11 +76,13 @@ namespace Labs.Games.RGC.Components
         #region Initialisation and Loading
 
         /// <summary>
-        /// Loads the model and builds the pool; ResetMotherShips, Update and Draw need it first.
+        /// Loads the model and radar sprite and builds the pool; Reset, Update and Draw need it
+        /// first.
         /// </summary>
         public void SetUpGameComponents()
         {
             MotherShipModel = Game.Content.Load<Model>("FBX/NoxinMotherShip/MotherShip");
+            DefaultRadarSprite = Game.Content.Load<Texture2D>("Sprites/Radar/radar_mothership");
 
             MotherShips = new List<MotherShip>(SIZE);
             EnabledGameEntities = new List<GameEntity>(SIZE);
