@@ -30,6 +30,10 @@ namespace Labs.Games.RGC.Components
         /// </summary>
         private const float POD_HANG = 250.0f;
         private const float GRAB_DISTANCE = 300.0f;
+        /// <summary>
+        /// A pod lower than this counts as down on the ground.
+        /// </summary>
+        private const float LANDED_ALTITUDE = 100.0f;
         #endregion
         /* ------------------------------------------------- */
         #region Member Variables
@@ -312,13 +316,17 @@ namespace Labs.Games.RGC.Components
             return true;
         }
 
+        /// <summary>
+        /// The nearest free pod down on the ground; one still falling, such as a pod just dropped,
+        /// is left until it lands.
+        /// </summary>
         private Pod FindFreePod()
         {
             Pod nearest = null;
             float nearestOffset = float.MaxValue;
             foreach (Pod pod in RGC.PodRenderer.EnabledPods)
             {
-                if (IsFree(pod, this))
+                if (IsFree(pod, this) && pod.Altitude < LANDED_ALTITUDE)
                 {
                     float offset = EnemyBehaviour.GetOffset(PositionXY, pod.PositionXY).Length();
                     if (offset < nearestOffset)

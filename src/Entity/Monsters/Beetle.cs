@@ -19,7 +19,7 @@ namespace Labs.Games.RGC.Entity.Monsters
         private const float WALK_SPEED = 0.004f;
         private const float HUNT_SPEED = 0.008f;
         private const float TURN_RATE = 1.0f;
-        private const float GRAVITY = 300.0f;
+        private const float GRAVITY = 400.0f;
         private const float MUZZLE_HEIGHT = 80.0f;
         #endregion
         /* ------------------------------------------------- */
@@ -102,7 +102,7 @@ namespace Labs.Games.RGC.Entity.Monsters
             hopDelay -= elapsed;
             if (IsOnGround && hopDelay < 0)
             {
-                AltitudeAccel = 400.0f + rnd.Next(300);
+                AltitudeAccel = 200.0f + rnd.Next(150);
                 hopDelay = 4.0 + rnd.NextDouble() * 4.0;
             }
             Altitude += AltitudeAccel * elapsed;
