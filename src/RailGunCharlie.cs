@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using Labs.Games.RGC.Components;
 using Labs.Games.RGC.Components.SpaceBodies;
+using Labs.Games.RGC.Entity.HighScore;
 using Labs.Games.RGC.Entity.Options;
 using Labs.Games.RGC.Helper;
 
@@ -20,9 +22,20 @@ namespace Labs.Games.RGC
         #region Member Variables
         public enum GameStates { TitleMenu, Options, HighScores, Playing, Paused, LevelComplete, GameOver };
 
+        /// <summary>
+        /// The camera's field of view, in degrees, at the ends of the ViewingAngle option.
+        /// </summary>
+        private static float MIN_FIELD_OF_VIEW = 30f;
+        private static float MAX_FIELD_OF_VIEW = 60f;
+
         private GraphicsDeviceManager graphics;
         private Model debugSphere;
         private GameStates enteredState;
+        /// <summary>
+        /// Where leaving the options screen returns: the title menu or the pause menu.
+        /// </summary>
+        private GameStates optionsReturnState;
+        private GamePadState previousGamePadState;
         /// <summary>
         /// Components that update and draw only while a level is played.
         /// </summary>
@@ -42,6 +55,7 @@ namespace Labs.Games.RGC
         public float TotalSecondsX32Sine { get; set; }
         public SpriteFont ScoreFont { get; set; }
         public OptionContainer Options { get; set; }
+        public HighScoreContainer HighScores { get; set; }
 
         /// <summary>
         /// The gamertag of the gamer signed in at player one.
@@ -60,6 +74,14 @@ namespace Labs.Games.RGC
         public SoundManager SoundManager { get; set; }
         public ScoreManager ScoreManager { get; set; }
         public ScreenFader ScreenFader { get; set; }
+        /// <summary>
+        /// The menu shown in every state but play.
+        /// </summary>
+        public MenuComponent Menu { get; set; }
+        /// <summary>
+        /// The storage device that options and high scores load from and save to.
+        /// </summary>
+        public StorageDeviceComponent Storage { get; set; }
         public SkyBox SkyBox { get; set; }
         public Star Sun { get; set; }
         public LensFlareComponent LensFlareComponent { get; set; }
@@ -97,6 +119,7 @@ namespace Labs.Games.RGC
             Rnd = new Random();
             VisualDistance = 6000f;
             Options = new OptionContainer("RGC");
+            HighScores = new HighScoreContainer(this);
         }
 
         /// <summary>
@@ -136,6 +159,9 @@ namespace Labs.Games.RGC
             CharlieShield = new CharlieShield(this);
             ScoreManager = new ScoreManager(this);
             ScreenFader = new ScreenFader(this);
+            Menu = new MenuComponent(this);
+            Storage = new StorageDeviceComponent(this);
+            Storage.DeviceSelected += StorageDeviceSelected;
 
             // The sun stands far off in space; the star starts disabled and hidden.
             Sun.Position = new Vector3(0f, 100000f, -500000f);
@@ -149,6 +175,8 @@ namespace Labs.Games.RGC
                 NoxinLaserBoltRenderer, ExplosionRenderer, SmartBombRenderer, CharlieShield, Radar,
                 LevelManager, ScoreManager });
 
+            Components.Add(new GamerServicesComponent(this));
+            Components.Add(Storage);
             Components.Add(PlayerRailGun);
             Components.Add(CameraProcessor);
             Components.Add(MatrixContainer);
@@ -177,6 +205,7 @@ namespace Labs.Games.RGC
             Components.Add(Radar);
             Components.Add(LevelManager);
             Components.Add(ScoreManager);
+            Components.Add(Menu);
             Components.Add(ScreenFader);
 
             base.Initialize();
@@ -230,7 +259,8 @@ namespace Labs.Games.RGC
             PodRenderer.MercilessThrustModel = Content.Load<Model>("FBX/Merciless/thrust");
             PodRenderer.SetUpGameComponents();
 
-            NewGame();
+            ApplyOptions();
+            EnterGameState(GameStates.TitleMenu);
         }
         #endregion
         /* ------------------------------------------------- */
@@ -258,16 +288,47 @@ namespace Labs.Games.RGC
         }
 
         /// <summary>
-        /// Runs what a state needs once on entering it, then fades the screen back down.
+        /// Called when the player loses the last life: a score that makes the high-score table
+        /// goes in and is saved, then the table shows with it marked. A lower score leaves the
+        /// table as it was.
+        /// </summary>
+        public void GameOver()
+        {
+            if (GameState != GameStates.Playing || (ScreenFader.FadeUp && ScreenFader.GameStateOnFade == GameStates.GameOver))
+                return;
+
+            List<HighScore> table = HighScores.HighScores;
+            HighScore entry = new HighScore(ScoreManager.Score, GamerTag, LevelManager.Level);
+            if (entry.CompareTo(table[table.Count - 1]) < 0)
+            {
+                HighScores.InsertHighScore();
+                if (Storage.Device != null)
+                    StorageManager.SaveHighScores(Storage.Device, HighScores);
+            }
+            else
+            {
+                HighScores.LastInserted = null;
+            }
+            ChangeGameState(GameStates.GameOver);
+        }
+
+        /// <summary>
+        /// Runs what a state needs once on entering it, then fades the screen back down. Play
+        /// entered from the title menu starts a new game; from the pause menu it resumes.
         /// </summary>
         private void EnterGameState(GameStates state)
         {
+            GameStates previous = enteredState;
             enteredState = state;
             ScreenFader.FadeUp = false;
             if (state == GameStates.LevelComplete)
             {
                 LevelManager.StartLevel(LevelManager.Level + 1);
                 GameState = GameStates.Playing;
+            }
+            else if (state == GameStates.Playing && previous == GameStates.TitleMenu)
+            {
+                NewGame();
             }
             bool playing = GameState == GameStates.Playing;
             foreach (GameComponent component in gameplayComponents)
@@ -279,6 +340,177 @@ namespace Labs.Games.RGC
                     drawable.Visible = playing || GameState == GameStates.Paused;
                 }
             }
+            Menu.Enabled = !playing;
+            Menu.Visible = !playing;
+            if (!playing)
+            {
+                GamePad.SetVibration(PlayerIndex.One, 0f, 0f);
+            }
+            ShowMenu(GameState);
+        }
+
+        /// <summary>
+        /// Fills the menu for a state's screen.
+        /// </summary>
+        private void ShowMenu(GameStates state)
+        {
+            List<MenuItem> items = new List<MenuItem>();
+            switch (state)
+            {
+                case GameStates.TitleMenu:
+                    items.Add(new MenuItem("Play", PlayChosen));
+                    items.Add(new MenuItem("Options", OptionsChosen));
+                    items.Add(new MenuItem("High Scores", HighScoresChosen));
+                    items.Add(new MenuItem("Exit", ExitChosen));
+                    Menu.Show("RAIL GUN CHARLIE", items, null, null);
+                    break;
+                case GameStates.Paused:
+                    items.Add(new MenuItem("Resume", PlayChosen));
+                    items.Add(new MenuItem("Options", OptionsChosen));
+                    items.Add(new MenuItem("Quit", TitleMenuChosen));
+                    Menu.Show("PAUSED", items, PlayChosen, null);
+                    break;
+                case GameStates.Options:
+                    foreach (Option option in Options.AvailableOptions)
+                    {
+                        items.Add(CreateOptionItem(option));
+                    }
+                    Menu.Show("OPTIONS", items, OptionsLeft, null);
+                    break;
+                case GameStates.HighScores:
+                    items.Add(new MenuItem("Back", TitleMenuChosen));
+                    Menu.Show("HIGH SCORES", items, TitleMenuChosen, HighScores);
+                    break;
+                case GameStates.GameOver:
+                    items.Add(new MenuItem("Continue", TitleMenuChosen));
+                    Menu.Show("GAME OVER", items, TitleMenuChosen, HighScores);
+                    break;
+            }
+        }
+        #endregion
+        /* ------------------------------------------------- */
+        #region Menu Choices
+        private void PlayChosen()
+        {
+            ChangeGameState(GameStates.Playing);
+        }
+
+        private void OptionsChosen()
+        {
+            optionsReturnState = GameState;
+            ChangeGameState(GameStates.Options);
+        }
+
+        private void HighScoresChosen()
+        {
+            ChangeGameState(GameStates.HighScores);
+        }
+
+        private void TitleMenuChosen()
+        {
+            ChangeGameState(GameStates.TitleMenu);
+        }
+
+        private void ExitChosen()
+        {
+            Exit();
+        }
+
+        /// <summary>
+        /// Saves the options and returns to the menu the options screen was opened from.
+        /// </summary>
+        private void OptionsLeft()
+        {
+            if (Storage.Device != null)
+                StorageManager.SaveOptions(Storage.Device, Options);
+            ChangeGameState(optionsReturnState);
+        }
+        #endregion
+        /* ------------------------------------------------- */
+        #region Options
+        /// <summary>
+        /// A menu item showing an option's title and value. A and right step it up, left steps it
+        /// down; from the pause menu an option not adjustable during play is greyed and kept.
+        /// </summary>
+        private MenuItem CreateOptionItem(Option option)
+        {
+            MenuItem item = new MenuItem(option.Title, null);
+            item.Value = GetOptionText(option);
+            item.IsAdjustable = option.IsGamePlayAdjustable || optionsReturnState != GameStates.Paused;
+            item.Selected = delegate { StepOption(option, item, 1); };
+            item.Increased = delegate { StepOption(option, item, 1); };
+            item.Decreased = delegate { StepOption(option, item, -1); };
+            return item;
+        }
+
+        /// <summary>
+        /// Toggles a Boolean option, or steps a Scalar one by 1/ScalarIterations within 0 to 1,
+        /// and puts the options into effect.
+        /// </summary>
+        private void StepOption(Option option, MenuItem item, int direction)
+        {
+            if (!item.IsAdjustable)
+                return;
+            if (option.Type == Option.Types.Boolean)
+            {
+                option.BoolValue = !option.BoolValue;
+            }
+            else if (option.Type == Option.Types.Scalar)
+            {
+                option.ScalarValue = MathHelper.Clamp(option.ScalarValue + direction / (float)option.ScalarIterations, 0f, 1f);
+            }
+            item.Value = GetOptionText(option);
+            ApplyOptions();
+        }
+
+        /// <summary>
+        /// On or Off, a percentage, or for Difficulty its DifficultyScale label.
+        /// </summary>
+        private string GetOptionText(Option option)
+        {
+            if (option == Options.Difficulty)
+            {
+                int last = Options.DifficultyScale.Length - 1;
+                // The small margin keeps a value reached by float steps, e.g. 0.6f, on its label.
+                return Options.DifficultyScale[Math.Min(last, (int)(option.ScalarValue * last + 0.001f))];
+            }
+            switch (option.Type)
+            {
+                case Option.Types.Boolean:
+                    return option.BoolValue ? "On" : "Off";
+                case Option.Types.Scalar:
+                    return (int)Math.Round(option.ScalarValue * 100f) + "%";
+                default:
+                    return option.StringValue;
+            }
+        }
+
+        /// <summary>
+        /// Puts the options that act here into effect: music and effect volumes, off when their
+        /// switch is off, and the camera's field of view. Difficulty is read by the level manager
+        /// at each level's start; Invert, Sensitivity, Vibration and HudLabels by the player and
+        /// the radar; BloomOn is kept for the bloom pass.
+        /// </summary>
+        public void ApplyOptions()
+        {
+            SoundManager.MusicVolume = Options.MusicOn.BoolValue ? Options.MusicVolume.ScalarValue : 0f;
+            SoundManager.SoundFXVolume = Options.SoundFxOn.BoolValue ? Options.SoundFxVolume.ScalarValue : 0f;
+            if (SoundManager.Engine != null)
+            {
+                SoundManager.Engine.GetCategory("Music").SetVolume(SoundManager.MusicVolume);
+                SoundManager.Engine.GetCategory("Default").SetVolume(SoundManager.SoundFXVolume);
+            }
+            MatrixContainer.FieldOfViewAngle = MathHelper.Lerp(MIN_FIELD_OF_VIEW, MAX_FIELD_OF_VIEW, Options.ViewingAngle.ScalarValue);
+        }
+
+        /// <summary>
+        /// Loads the options and high scores from the chosen device.
+        /// </summary>
+        private void StorageDeviceSelected(object sender, EventArgs e)
+        {
+            StorageManager.LoadOptions(Storage.Device, Options);
+            StorageManager.LoadHighScores(Storage.Device, HighScores);
+            ApplyOptions();
         }
         #endregion
         /* ------------------------------------------------- */
@@ -290,6 +522,16 @@ namespace Labs.Games.RGC
             {
                 EnterGameState(GameState);
             }
+
+            // Start pauses play.
+            GamePadState gamePadState = GamePad.GetState(PlayerIndex.One);
+            if (GameState == GameStates.Playing && !ScreenFader.FadeUp
+                && gamePadState.Buttons.Start == ButtonState.Pressed && previousGamePadState.Buttons.Start == ButtonState.Released)
+            {
+                ChangeGameState(GameStates.Paused);
+            }
+            previousGamePadState = gamePadState;
+
             base.Update(gameTime);
         }
 

@@ -10,9 +10,9 @@ namespace Labs.Games.RGC.Tests
         public void StartRunsItsFramesAndPrintsTheFirstScreen()
         {
             RailGunCharlie game;
-            string output = GameRunner.Run("60\nshot\n", out game);
+            string output = GameRunner.Run("1 A\n60\nshot\n", out game);
 
-            Assert.Contains("== shot frame 61 ==", output);
+            Assert.Contains("== shot frame 62 ==", output);
             Assert.Contains("LEVEL 1", output);
             Assert.Contains(game.Planet.Name, output);
         }

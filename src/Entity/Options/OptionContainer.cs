@@ -164,7 +164,7 @@ namespace Labs.Games.RGC.Entity.Options
             this.BloomOn = new Option(Option.Types.Boolean, "BloomOn", "Arcade Look", true);
             this.AvailableOptions.Add(this.BloomOn);
 
-            this.ViewingAngle = new Option(Option.Types.Scalar, "ViewAngle", "Viewing Angle", (0.5f), 10);
+            this.ViewingAngle = new Option(Option.Types.Scalar, "ViewingAngle", "Viewing Angle", (0.5f), 10);
             this.AvailableOptions.Add(this.ViewingAngle);
 
             // The defaults hold the same Option instances as AvailableOptions, not copies.
