@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -48,6 +49,30 @@ namespace Labs.Games.RGC.Tests
                 Console.SetOut(oldOut);
             }
             return output.ToString();
+        }
+    }
+
+    /// <summary>
+    /// A component a test adds before Run: it calls its action on every frame from a given one on,
+    /// before the game's own components update.
+    /// </summary>
+    public class FrameAction : GameComponent
+    {
+        int frame;
+        int fromFrame;
+        Action<RailGunCharlie> action;
+
+        public FrameAction(RailGunCharlie game, int fromFrame, Action<RailGunCharlie> action)
+            : base(game)
+        {
+            this.fromFrame = fromFrame;
+            this.action = action;
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            if (++frame >= fromFrame)
+                action((RailGunCharlie)Game);
         }
     }
 }
