@@ -47,7 +47,7 @@ namespace Labs.Games.RGC.Tests
 
         static string Play(string script, Action<RailGunCharlie, int> onFrame, bool shielded, out RailGunCharlie game)
         {
-            return GameRunner.Run(script, GameRunner.NewSaveRoot(), g =>
+            return GameRunner.Run("1 A\n" + script, GameRunner.NewSaveRoot(), g =>
             {
                 Probe probe = new Probe(g, onFrame);
                 probe.Shielded = shielded;
@@ -105,7 +105,7 @@ namespace Labs.Games.RGC.Tests
             RailGunCharlie game;
             Play("30\n30 RightThumbstickUp\n", null, out game);
             float inverted = LookHeight(game);
-            GameRunner.Run("30\n30 RightThumbstickUp\n", GameRunner.NewSaveRoot(), g => g.Options.Invert.BoolValue = false, out game);
+            GameRunner.Run("1 A\n30\n30 RightThumbstickUp\n", GameRunner.NewSaveRoot(), g => g.Options.Invert.BoolValue = false, out game);
             float straight = LookHeight(game);
 
             Assert.True(inverted < 0f, "inverted " + inverted);
@@ -209,7 +209,7 @@ namespace Labs.Games.RGC.Tests
         {
             int most = 0;
             RailGunCharlie game;
-            GameRunner.Run("60\n", GameRunner.NewSaveRoot(), g =>
+            GameRunner.Run("1 A\n60\n", GameRunner.NewSaveRoot(), g =>
             {
                 // After every other update, before the frame is drawn.
                 Probe probe = new Probe(g, (r, f) =>
@@ -231,7 +231,7 @@ namespace Labs.Games.RGC.Tests
         {
             RailGunCharlie game;
             string on = Play("60\nshot\n", null, out game);
-            string off = GameRunner.Run("60\nshot\n", GameRunner.NewSaveRoot(), g => g.Options.HudLabels.BoolValue = false, out game);
+            string off = GameRunner.Run("1 A\n60\nshot\n", GameRunner.NewSaveRoot(), g => g.Options.HudLabels.BoolValue = false, out game);
 
             Assert.Contains("] Gyro", on);
             Assert.DoesNotContain("] Gyro", off);
