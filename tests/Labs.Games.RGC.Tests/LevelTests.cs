@@ -37,7 +37,7 @@ namespace Labs.Games.RGC.Tests
             float lowest = float.MaxValue;
             bool bounced = false;
             RailGunCharlie game;
-            GameRunner.Run("900\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 2, r =>
+            GameRunner.Run("1 A\n900\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 2, r =>
             {
                 Pod pod = r.PodRenderer.Pods[0];
                 if (!pod.InsideTransport)
@@ -60,7 +60,7 @@ namespace Labs.Games.RGC.Tests
             RailGunCharlie game;
             float firstDifficulty = 0;
             string firstPlanet = null;
-            string output = GameRunner.Run("200\nshot\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 10, r =>
+            string output = GameRunner.Run("1 A\n200\nshot\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 10, r =>
             {
                 if (firstPlanet == null)
                 {
@@ -82,7 +82,7 @@ namespace Labs.Games.RGC.Tests
         public void TheLevelDoesNotEndWhileAWinkleLives()
         {
             RailGunCharlie game;
-            GameRunner.Run("200\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 10, r => KillAliens(r, 1))), out game);
+            GameRunner.Run("1 A\n200\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 10, r => KillAliens(r, 1))), out game);
 
             Assert.Equal(1, game.LevelManager.Level);
         }
@@ -91,7 +91,7 @@ namespace Labs.Games.RGC.Tests
         public void LosingEveryPodTurnsThePlanetMutant()
         {
             RailGunCharlie game;
-            GameRunner.Run("30\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 10, r =>
+            GameRunner.Run("1 A\n30\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 10, r =>
             {
                 foreach (Pod pod in r.PodRenderer.Pods)
                     pod.Enabled = false;
@@ -113,7 +113,7 @@ namespace Labs.Games.RGC.Tests
         public void TheLevelsCountsReachTheRenderers()
         {
             RailGunCharlie game;
-            GameRunner.Run("1\n", out game);
+            GameRunner.Run("1 A\n1\n", out game);
             LevelData data = game.LevelManager.LevelData;
 
             Assert.Equal(data.Pods, game.PodRenderer.EnabledPods.Count);
