@@ -11,19 +11,42 @@ namespace Labs.Games.RGC.Tests
     public class EnemyTests
     {
         /// <summary>
-        /// Runs the game idle for the given frames with an action on every frame from frame 2 on;
-        /// the player keeps three lives, so the gyro's fire does not end the game.
+        /// Chooses Play on the title menu, then runs the game idle for the given frames of play
+        /// with an action on every one of them, counted from 1; the player keeps three lives, so
+        /// the gyro's fire does not end the game.
         /// </summary>
         static RailGunCharlie Play(int frames, Action<RailGunCharlie, int> action)
         {
             RailGunCharlie game;
-            int frame = 1;
-            GameRunner.Run(frames + "\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 2, r =>
+            GameRunner.Run(Script(frames), GameRunner.NewSaveRoot(), g => g.Components.Add(Playing(g, r =>
             {
                 r.PlayerRailGun.Lives = 3;
-                action(r, ++frame);
-            })), out game);
+            }, action)), out game);
             return game;
+        }
+
+        /// <summary>
+        /// Play chosen, the fade into play, then the frames.
+        /// </summary>
+        static string Script(int frames)
+        {
+            return "1 A\n1\n40\n" + frames + "\n";
+        }
+
+        /// <summary>
+        /// Calls the actions on every frame of play, counting those frames from 1.
+        /// </summary>
+        static FrameAction Playing(RailGunCharlie g, Action<RailGunCharlie> first, Action<RailGunCharlie, int> action)
+        {
+            int frame = 0;
+            return new FrameAction(g, 1, r =>
+            {
+                if (r.GameState == RailGunCharlie.GameStates.Playing)
+                {
+                    first(r);
+                    action(r, ++frame);
+                }
+            });
         }
 
         /// <summary>
@@ -51,7 +74,7 @@ namespace Labs.Games.RGC.Tests
             int scoreBefore = 0, expected = 0;
             RailGunCharlie game = Play(120, (r, f) =>
             {
-                if (f == 2)
+                if (f == 1)
                 {
                     beetle = r.BeetleRenderer.Beetles.Find(b => b.Enabled);
                     start = beetle.PositionXY;
@@ -79,7 +102,7 @@ namespace Labs.Games.RGC.Tests
             bool fired = false;
             RailGunCharlie game = Play(240, (r, f) =>
             {
-                if (f == 2)
+                if (f == 1)
                 {
                     bomber = r.BomberRenderer.SpawnBomber(r.PlayerRailGun.PositionXY + new Vector2(0.05f, 0f));
                     gun = bomber.NoxinGun;
@@ -122,7 +145,7 @@ namespace Labs.Games.RGC.Tests
             bool carried = false;
             RailGunCharlie game = Play(300, (r, f) =>
             {
-                if (f == 2)
+                if (f == 1)
                     OfferPod(r, out lander, out pod);
                 if (lander.FlightMode == Lander.FlightModes.PickUp && !carried)
                 {
@@ -149,7 +172,7 @@ namespace Labs.Games.RGC.Tests
             bool dropped = false, fell = false;
             Play(300, (r, f) =>
             {
-                if (f == 2)
+                if (f == 1)
                     OfferPod(r, out lander, out pod);
                 if (shotFrame == 0 && lander.FlightMode == Lander.FlightModes.PickUp && lander.Altitude > 600f)
                 {
@@ -178,7 +201,7 @@ namespace Labs.Games.RGC.Tests
             bool released = false;
             RailGunCharlie game = Play(360, (r, f) =>
             {
-                if (f == 2)
+                if (f == 1)
                     mother = r.MotherShipRenderer.SpawnMotherShip(new Vector2(0.5f, 0.5f));
                 released |= r.LanderRenderer.Landers.Exists(l => l.Enabled && l.ParentMotherShip == mother);
                 if (f == 300)
@@ -196,7 +219,7 @@ namespace Labs.Games.RGC.Tests
         {
             int livesBefore = 0, livesAfter = 0;
             RailGunCharlie game;
-            GameRunner.Run("150\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 2, r =>
+            GameRunner.Run(Script(150), GameRunner.NewSaveRoot(), g => g.Components.Add(Playing(g, r => { }, (r, f) =>
             {
                 // No other enemy fires or stays in flight.
                 r.GyroRenderer.ResetGyros();
@@ -251,11 +274,14 @@ namespace Labs.Games.RGC.Tests
             int scoreBefore = 0, expected = 0;
             RailGunCharlie game = Play(30, (r, f) =>
             {
-                if (f == 2)
+                if (f == 1)
                 {
                     swarmer = (Swarmer)r.NoxinSwarmerRenderer.EnabledSwarmers[0];
+                    // Alone, so that the sphere takes no neighbour of its group with it.
                     foreach (Swarmer other in r.NoxinSwarmerRenderer.Swarmers)
                         other.Enabled = other == swarmer;
+                    foreach (GameEntity winkle in r.WinkleRenderer.Winkles)
+                        winkle.Enabled = false;
                     sphere = new PlasmaSphereEntity(r);
                     sphere.AssociatedPlanetoid = r.Planet;
                     sphere.Enabled = true;
