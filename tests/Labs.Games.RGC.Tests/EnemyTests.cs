@@ -81,6 +81,9 @@ namespace Labs.Games.RGC.Tests
                 }
                 if (f == 90)
                 {
+                    // Nothing passing by takes the bolts too.
+                    r.NoxinSwarmerRenderer.Reset();
+                    r.WinkleRenderer.Winkles.ForEach(w => w.Enabled = false);
                     beetle.Life = 2;
                     scoreBefore = r.ScoreManager.Score;
                     expected = Adjusted(r, beetle.Score);
@@ -252,6 +255,8 @@ namespace Labs.Games.RGC.Tests
             {
                 if (f == 10)
                 {
+                    // No swarmer of the same group takes the bolt too.
+                    r.NoxinSwarmerRenderer.Reset();
                     winkle = r.WinkleRenderer.EnabledWinkles[0];
                     winklesBefore = r.WinkleRenderer.Winkles.FindAll(w => w.Enabled).Count;
                     scoreBefore = r.ScoreManager.Score;
