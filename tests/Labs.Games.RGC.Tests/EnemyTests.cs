@@ -125,12 +125,13 @@ namespace Labs.Games.RGC.Tests
         }
 
         /// <summary>
-        /// Puts the first pod on the ground beside the first lander, low down, so the lander takes
-        /// it at once.
+        /// Puts the first lander low down between the warp gates, away from the player, and the
+        /// first pod on the ground beside it, so the lander takes it at once.
         /// </summary>
         static void OfferPod(RailGunCharlie r, out Lander lander, out Pod pod)
         {
             lander = r.LanderRenderer.Landers.Find(l => l.Enabled);
+            lander.PositionXY = new Vector2(0.5f, 0.3f);
             lander.Altitude = 400f;
             pod = r.PodRenderer.Pods[0];
             pod.InsideTransport = false;
