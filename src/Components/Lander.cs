@@ -188,7 +188,7 @@ namespace Labs.Games.RGC.Components
         /// </summary>
         private void Seek(float elapsed)
         {
-            if (!IsFree(targetPod, this))
+            if (!IsFree(targetPod))
             {
                 targetPod = FindFreePod();
             }
@@ -297,10 +297,9 @@ namespace Labs.Games.RGC.Components
         #region Pods
 
         /// <summary>
-        /// True when the pod is out on the planet, carried by nobody and sought by no lander other
-        /// than 'seeker'.
+        /// True when the pod is out on the planet, carried by nobody and sought by no other lander.
         /// </summary>
-        private bool IsFree(Pod pod, Lander seeker)
+        private bool IsFree(Pod pod)
         {
             if (pod == null || !pod.Enabled || pod.InsideTransport || pod.AssociatedLander != null)
             {
@@ -308,7 +307,7 @@ namespace Labs.Games.RGC.Components
             }
             foreach (Lander lander in RGC.LanderRenderer.Landers)
             {
-                if (lander != seeker && lander.Enabled && lander.targetPod == pod)
+                if (lander != this && lander.Enabled && lander.targetPod == pod)
                 {
                     return false;
                 }
@@ -326,7 +325,7 @@ namespace Labs.Games.RGC.Components
             float nearestOffset = float.MaxValue;
             foreach (Pod pod in RGC.PodRenderer.EnabledPods)
             {
-                if (IsFree(pod, this) && pod.Altitude < LANDED_ALTITUDE)
+                if (IsFree(pod) && pod.Altitude < LANDED_ALTITUDE)
                 {
                     float offset = EnemyBehaviour.GetOffset(PositionXY, pod.PositionXY).Length();
                     if (offset < nearestOffset)
