@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 
 namespace Microsoft.Xna.Framework.Audio
 {
-    public enum AudioStopOptions { AsAuthored, Immediate }
 
     internal static class AudioFiles
     {
@@ -58,7 +57,6 @@ namespace Microsoft.Xna.Framework.Audio
         public string Name { get; private set; }
         public bool IsPlaying { get { return false; } }
         public void Play() { FrameRecorder.Cue(Name); }
-        public void Stop(AudioStopOptions options) { }
         public void Dispose() { }
     }
 }

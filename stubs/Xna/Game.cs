@@ -54,7 +54,6 @@ namespace Microsoft.Xna.Framework
     {
         readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
         public void AddService(Type type, object provider) { services.Add(type, provider); }
-        public void RemoveService(Type type) { services.Remove(type); }
         public object GetService(Type type) { object o; return services.TryGetValue(type, out o) ? o : null; }
     }
 

@@ -46,7 +46,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         static byte ToByte(float f) { return (byte)Math.Round(MathHelper.Clamp(f, 0f, 1f) * 255f); }
 
-        public Vector3 ToVector3() { return new Vector3(R / 255f, G / 255f, B / 255f); }
         public Vector4 ToVector4() { return new Vector4(R / 255f, G / 255f, B / 255f, A / 255f); }
 
         public static Color White { get { return new Color(255, 255, 255); } }
@@ -204,11 +203,9 @@ namespace Microsoft.Xna.Framework.Graphics
             int h = target != null ? target.Height : PresentationParameters.BackBufferHeight;
             Viewport = new Viewport { Width = w, Height = h, MinDepth = 0f, MaxDepth = 1f };
         }
-        public RenderTarget GetRenderTarget(int index) { return targets[index]; }
 
         public void Clear(Color color) { }
         public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int primitiveCount) where T : struct { }
-        public void DrawPrimitives(PrimitiveType primitiveType, int startVertex, int primitiveCount) { }
         public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primitiveCount) { }
     }
 
@@ -351,16 +348,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public void SetValue(Vector4 v) { value = v; }
         public void SetValue(Texture v) { value = v; }
 
-        T Get<T>() { return value is T t ? t : default(T); }
-        public bool GetValueBoolean() { return Get<bool>(); }
-        public int GetValueInt32() { return Get<int>(); }
-        public float GetValueSingle() { return Get<float>(); }
-        public Matrix GetValueMatrix() { return Get<Matrix>(); }
-        public Matrix[] GetValueMatrixArray(int count) { return Get<Matrix[]>(); }
-        public Vector2 GetValueVector2() { return Get<Vector2>(); }
-        public Vector3 GetValueVector3() { return Get<Vector3>(); }
-        public Vector4 GetValueVector4() { return Get<Vector4>(); }
-        public Texture2D GetValueTexture2D() { return Get<Texture2D>(); }
     }
 
     // Answers any name: the parameter is made on first use and kept.

@@ -107,19 +107,6 @@ namespace Microsoft.Xna.Framework.Input
         public static bool SetVibration(PlayerIndex playerIndex, float leftMotor, float rightMotor) { return true; }
     }
 
-    public enum Keys { None = 0, Enter = 13, Escape = 27, Space = 32, Left = 37, Up = 38, Right = 39, Down = 40 }
-
-    public struct KeyboardState
-    {
-        public bool IsKeyDown(Keys key) { return false; }
-        public bool IsKeyUp(Keys key) { return true; }
-    }
-
-    public static class Keyboard
-    {
-        public static KeyboardState GetState() { return new KeyboardState(); }
-    }
-
     // The input script: "N" holds nothing for N frames, "N Control ..." holds those Buttons for N
     // frames, "shot" prints the next frame; blank lines and "#" lines are skipped. One more frame
     // (empty) runs after the last line, carrying a trailing "shot".

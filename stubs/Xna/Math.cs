@@ -17,7 +17,6 @@ namespace Microsoft.Xna.Framework
         public const float PiOver2 = (float)(Math.PI / 2);
         public const float PiOver4 = (float)(Math.PI / 4);
         public static float ToRadians(float degrees) { return (float)(degrees * Math.PI / 180.0); }
-        public static float ToDegrees(float radians) { return (float)(radians * 180.0 / Math.PI); }
         public static float Lerp(float a, float b, float amount) { return a + (b - a) * amount; }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
         public static float WrapAngle(float angle)
@@ -131,17 +130,12 @@ namespace Microsoft.Xna.Framework
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).Length(); }
         public static float DistanceSquared(Vector3 a, Vector3 b) { return (a - b).LengthSquared(); }
         public static float Dot(Vector3 a, Vector3 b) { return a.X * b.X + a.Y * b.Y + a.Z * b.Z; }
-        public static Vector3 Cross(Vector3 a, Vector3 b)
-        {
-            return new Vector3(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
-        }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
         public static Vector3 Clamp(Vector3 v, Vector3 min, Vector3 max)
         {
             return new Vector3(MathHelper.Clamp(v.X, min.X, max.X), MathHelper.Clamp(v.Y, min.Y, max.Y), MathHelper.Clamp(v.Z, min.Z, max.Z));
         }
         public static Vector3 Transform(Vector3 v, Matrix m) { return From(N.Vector3.Transform(v.ToN(), m.ToN())); }
-        public static Vector3 Transform(Vector3 v, Quaternion q) { return From(N.Vector3.Transform(v.ToN(), q.ToN())); }
         public static Vector3 TransformNormal(Vector3 v, Matrix m) { return From(N.Vector3.TransformNormal(v.ToN(), m.ToN())); }
         public static Vector3 Negate(Vector3 v) { return -v; }
         public static Vector3 Add(Vector3 a, Vector3 b) { return a + b; }
@@ -261,7 +255,6 @@ namespace Microsoft.Xna.Framework
         }
         public static Matrix CreateFromAxisAngle(Vector3 axis, float angle) { return From(N.Matrix4x4.CreateFromAxisAngle(axis.ToN(), angle)); }
         public static void CreateFromAxisAngle(ref Vector3 axis, float angle, out Matrix result) { result = CreateFromAxisAngle(axis, angle); }
-        public static Matrix CreateFromQuaternion(Quaternion q) { return From(N.Matrix4x4.CreateFromQuaternion(q.ToN())); }
         public static Matrix CreateBillboard(Vector3 objectPosition, Vector3 cameraPosition, Vector3 cameraUpVector, Vector3? cameraForwardVector)
         {
             Vector3 fwd = cameraForwardVector ?? Vector3.Forward;
@@ -287,13 +280,6 @@ namespace Microsoft.Xna.Framework
         {
             return From(N.Matrix4x4.CreateOrthographicOffCenter(left, right, bottom, top, zNear, zFar));
         }
-        public static Matrix Invert(Matrix m)
-        {
-            N.Matrix4x4 r;
-            N.Matrix4x4.Invert(m.ToN(), out r);
-            return From(r);
-        }
-        public static Matrix Transpose(Matrix m) { return From(N.Matrix4x4.Transpose(m.ToN())); }
         public static Matrix Multiply(Matrix a, Matrix b) { return a * b; }
         public static void Multiply(ref Matrix a, ref Matrix b, out Matrix result) { result = a * b; }
 
@@ -313,32 +299,6 @@ namespace Microsoft.Xna.Framework
                    "{M31:" + Fmt.F(M31) + " M32:" + Fmt.F(M32) + " M33:" + Fmt.F(M33) + " M34:" + Fmt.F(M34) + "} " +
                    "{M41:" + Fmt.F(M41) + " M42:" + Fmt.F(M42) + " M43:" + Fmt.F(M43) + " M44:" + Fmt.F(M44) + "} }";
         }
-    }
-
-    public struct Quaternion : IEquatable<Quaternion>
-    {
-        public float X, Y, Z, W;
-        public Quaternion(float x, float y, float z, float w) { X = x; Y = y; Z = z; W = w; }
-
-        internal N.Quaternion ToN() { return new N.Quaternion(X, Y, Z, W); }
-        internal static Quaternion From(N.Quaternion q) { return new Quaternion(q.X, q.Y, q.Z, q.W); }
-
-        public static Quaternion Identity { get { return new Quaternion(0, 0, 0, 1); } }
-        public static Quaternion CreateFromYawPitchRoll(float yaw, float pitch, float roll) { return From(N.Quaternion.CreateFromYawPitchRoll(yaw, pitch, roll)); }
-        public static Quaternion CreateFromAxisAngle(Vector3 axis, float angle) { return From(N.Quaternion.CreateFromAxisAngle(axis.ToN(), angle)); }
-        public static Quaternion CreateFromRotationMatrix(Matrix m) { return From(N.Quaternion.CreateFromRotationMatrix(m.ToN())); }
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return From(N.Quaternion.Slerp(a.ToN(), b.ToN(), t)); }
-        public static Quaternion Normalize(Quaternion q) { return From(N.Quaternion.Normalize(q.ToN())); }
-        public float Length() { return ToN().Length(); }
-
-        // XNA's q1 * q2 is the Hamilton product, as is System.Numerics'.
-        public static Quaternion operator *(Quaternion a, Quaternion b) { return From(a.ToN() * b.ToN()); }
-        public static bool operator ==(Quaternion a, Quaternion b) { return a.X == b.X && a.Y == b.Y && a.Z == b.Z && a.W == b.W; }
-        public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-        public bool Equals(Quaternion o) { return X.Equals(o.X) && Y.Equals(o.Y) && Z.Equals(o.Z) && W.Equals(o.W); }
-        public override bool Equals(object obj) { return obj is Quaternion q && Equals(q); }
-        public override int GetHashCode() { return HashCode.Combine(X, Y, Z, W); }
-        public override string ToString() { return "{X:" + Fmt.F(X) + " Y:" + Fmt.F(Y) + " Z:" + Fmt.F(Z) + " W:" + Fmt.F(W) + "}"; }
     }
 
     public struct BoundingSphere : IEquatable<BoundingSphere>
