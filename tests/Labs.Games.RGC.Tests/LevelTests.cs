@@ -39,6 +39,8 @@ namespace Labs.Games.RGC.Tests
             RailGunCharlie game;
             GameRunner.Run("1 A\n900\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 2, r =>
             {
+                // The shield keeps enemy fire from ending the game before the pods land.
+                r.CharlieShield.Alpha = 1f;
                 Pod pod = r.PodRenderer.Pods[0];
                 if (!pod.InsideTransport)
                 {

@@ -182,8 +182,10 @@ namespace Labs.Games.RGC.Tests
             RailGunCharlie game;
             Play("360\n", (g, f) =>
             {
-                if (f > 60 && !g.CharlieShield.Visible && g.PlayerRailGun.Lives > 0)
+                if (f > 60 && g.PlayerRailGun.Lives > 0)
                 {
+                    // A dropped shield lets this frame's hit through, whatever hit it last.
+                    g.CharlieShield.Alpha = 0f;
                     g.PlayerRailGun.HitSomething();
                 }
             }, false, out game);
@@ -191,6 +193,31 @@ namespace Labs.Games.RGC.Tests
             Assert.Equal(0, game.PlayerRailGun.Lives);
             Assert.False(game.PlayerRailGun.Enabled);
             Assert.Equal(RailGunCharlie.GameStates.GameOver, game.GameState);
+        }
+
+        [Fact]
+        public void BoltsKillAGyroForItsDifficultyAdjustedScore()
+        {
+            Gyro gyro = null;
+            int scoreBefore = 0;
+            RailGunCharlie game;
+            Play("120\n", (g, f) =>
+            {
+                if (f < 10)
+                    return;
+                if (gyro == null)
+                {
+                    gyro = g.GyroRenderer.Gyros.Find(x => x.Enabled);
+                    scoreBefore = g.ScoreManager.Score;
+                }
+                // One of the gun's own bolts, left where the gyro is, each frame until it dies.
+                LaserBolt bolt = g.PlayerRailGun.LaserBolts.Find(b => !b.Enabled);
+                if (gyro.Enabled && bolt != null)
+                    bolt.Spawn(gyro.AbsolutePosition - g.Planet.Position, Vector3.Zero, 1.0, g.Planet);
+            }, out game);
+
+            Assert.False(gyro.Enabled);
+            Assert.Equal(scoreBefore + (int)(500 * Math.Max(0.5f, game.LevelManager.LevelDifficulty)), game.ScoreManager.Score);
         }
 
         [Fact]
