@@ -159,8 +159,10 @@ namespace Labs.Games.RGC.Tests
             RailGunCharlie game;
             Play("120\n", (g, f) =>
             {
-                if (before < 0 && f > 60 && !g.CharlieShield.Visible)
+                if (before < 0 && f > 60)
                 {
+                    // Whatever raised the shield before, it is down for this hit.
+                    g.CharlieShield.Alpha = 0f;
                     before = g.PlayerRailGun.Lives;
                     g.PlayerRailGun.HitSomething();
                     after = g.PlayerRailGun.Lives;
