@@ -127,6 +127,8 @@ namespace Labs.Games.RGC.Tests
             RailGunCharlie game;
             Play("30\n30 RightTrigger\n120\n", (g, f) =>
             {
+                // No gyro hovers in the line of fire to stop the bolts early.
+                g.GyroRenderer.ResetGyros();
                 mostInFlight = Math.Max(mostInFlight, g.PlayerRailGun.LaserBolts.FindAll(lb => lb.Enabled).Count);
                 if (f == 60)
                 {
