@@ -246,6 +246,27 @@ namespace Labs.Games.RGC.AI
             }
         }
 
+        /// <summary>
+        /// What a hit leaves: with life left, a flak puff where the bolt struck (none for a smart
+        /// bomb); with none, the burst with its score, and the entity is taken out. Returns true
+        /// when it died.
+        /// </summary>
+        public static bool ResolveHit(GameEntity ge, LaserBolt bolt, double lifeLeft, float size)
+        {
+            if (lifeLeft > 0)
+            {
+                if (bolt != null)
+                {
+                    FlakHit(ge, bolt);
+                }
+                return false;
+            }
+            Kaboom(ge, size);
+            ge.Enabled = false;
+            ge.Visible = false;
+            return true;
+        }
+
         #endregion
         /* ------------------------------------------------- */
         #region Drawing

@@ -130,26 +130,13 @@ namespace Labs.Games.RGC.Components
             if (damage > 0)
             {
                 Life -= damage;
-                if (Life > 0)
+                // The gun goes back to the pool with its bomber, so a respawned bomber does not
+                // carry two.
+                if (EnemyBehaviour.ResolveHit(this, bolt, Life, 1.5f) && NoxinGun != null)
                 {
-                    if (bolt != null)
-                    {
-                        EnemyBehaviour.FlakHit(this, bolt);
-                    }
-                }
-                else
-                {
-                    EnemyBehaviour.Kaboom(this, 1.5f);
-                    Enabled = false;
-                    Visible = false;
-                    // The gun goes back to the pool with its bomber, so a respawned bomber does
-                    // not carry two.
-                    if (NoxinGun != null)
-                    {
-                        NoxinGun.Enabled = false;
-                        NoxinGun.Visible = false;
-                        NoxinGun = null;
-                    }
+                    NoxinGun.Enabled = false;
+                    NoxinGun.Visible = false;
+                    NoxinGun = null;
                 }
             }
 

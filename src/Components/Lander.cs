@@ -164,19 +164,7 @@ namespace Labs.Games.RGC.Components
                 }
 
                 Life -= damage;
-                if (Life > 0)
-                {
-                    if (bolt != null)
-                    {
-                        EnemyBehaviour.FlakHit(this, bolt);
-                    }
-                }
-                else
-                {
-                    EnemyBehaviour.Kaboom(this, 1.0f);
-                    Enabled = false;
-                    Visible = false;
-                }
+                EnemyBehaviour.ResolveHit(this, bolt, Life, 1.0f);
             }
 
             base.UpdateGameEntity(gameTime);

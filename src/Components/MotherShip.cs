@@ -99,19 +99,7 @@ namespace Labs.Games.RGC.Components
             if (damage > 0)
             {
                 Life -= damage;
-                if (Life > 0)
-                {
-                    if (bolt != null)
-                    {
-                        EnemyBehaviour.FlakHit(this, bolt);
-                    }
-                }
-                else
-                {
-                    EnemyBehaviour.Kaboom(this, 3.0f);
-                    Enabled = false;
-                    Visible = false;
-                }
+                EnemyBehaviour.ResolveHit(this, bolt, Life, 3.0f);
             }
 
             base.UpdateGameEntity(gameTime);

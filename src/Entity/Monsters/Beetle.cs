@@ -148,19 +148,7 @@ namespace Labs.Games.RGC.Entity.Monsters
             if (damage > 0)
             {
                 Life -= (int)damage;
-                if (Life > 0)
-                {
-                    if (bolt != null)
-                    {
-                        EnemyBehaviour.FlakHit(this, bolt);
-                    }
-                }
-                else
-                {
-                    EnemyBehaviour.Kaboom(this, 2.0f);
-                    Enabled = false;
-                    Visible = false;
-                }
+                EnemyBehaviour.ResolveHit(this, bolt, Life, 2.0f);
             }
 
             base.UpdateGameEntity(gameTime);
