@@ -112,6 +112,19 @@ namespace Labs.Games.RGC.Components
                 }
             }
 
+            // The player's bolts fly under the gun's own update and are drawn here with these,
+            // while the gun itself is shown.
+            if (RGC.PlayerRailGun.Visible)
+            {
+                foreach (LaserBolt lb in RGC.PlayerRailGun.LaserBolts)
+                {
+                    if (lb.Visible)
+                    {
+                        VisibleLaserBolts.Add(lb);
+                    }
+                }
+            }
+
             base.Update(gameTime);
         }
 

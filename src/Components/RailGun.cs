@@ -23,7 +23,6 @@ namespace Labs.Games.RGC.Components
         private const int BOLT_COUNT = 32;
         private const float BOLT_SPEED = 4000f;
         private const double BOLT_LIFE = 1.5;
-        private const float BOLT_HALF_SIZE = 6f;
         private const double FIRE_INTERVAL = 0.1;
 
         private const float TURN_RATE = 1.5f;
@@ -61,9 +60,6 @@ namespace Labs.Games.RGC.Components
         private Vector3 forward;
         private Vector3 up;
 
-        private BasicEffect boltEffect;
-        private VertexDeclaration boltDeclaration;
-        private VertexPositionTexture[] boltQuad;
         private Model railGunModel;
         #endregion
         /* ------------------------------------------------- */
@@ -121,25 +117,12 @@ namespace Labs.Games.RGC.Components
         }
 
         /// <summary>
-        /// Loads the gun's model and bolt texture and builds the bolt pool.
+        /// Loads the gun's model and builds the bolt pool.
         /// </summary>
         public void SetUpGameComponents()
         {
             railGunModel = Game.Content.Load<Model>("FBX/Charlie/railgun");
             AssociatedPlanetoid = RGC.Planet;
-
-            boltEffect = new BasicEffect(RGC.GraphicsDevice, null);
-            boltEffect.TextureEnabled = true;
-            boltEffect.Texture = Game.Content.Load<Texture2D>("Sprites/Charlie/laserbolt");
-            boltEffect.LightingEnabled = false;
-            boltDeclaration = new VertexDeclaration(RGC.GraphicsDevice, VertexPositionTexture.VertexElements);
-            boltQuad = new VertexPositionTexture[6];
-            boltQuad[0] = new VertexPositionTexture(new Vector3(-BOLT_HALF_SIZE, BOLT_HALF_SIZE, 0f), new Vector2(0f, 0f));
-            boltQuad[1] = new VertexPositionTexture(new Vector3(BOLT_HALF_SIZE, BOLT_HALF_SIZE, 0f), new Vector2(1f, 0f));
-            boltQuad[2] = new VertexPositionTexture(new Vector3(-BOLT_HALF_SIZE, -BOLT_HALF_SIZE, 0f), new Vector2(0f, 1f));
-            boltQuad[3] = new VertexPositionTexture(new Vector3(BOLT_HALF_SIZE, BOLT_HALF_SIZE, 0f), new Vector2(1f, 0f));
-            boltQuad[4] = new VertexPositionTexture(new Vector3(BOLT_HALF_SIZE, -BOLT_HALF_SIZE, 0f), new Vector2(1f, 1f));
-            boltQuad[5] = new VertexPositionTexture(new Vector3(-BOLT_HALF_SIZE, -BOLT_HALF_SIZE, 0f), new Vector2(0f, 1f));
 
             LaserBolts.Clear();
             for (int i = 0; i < BOLT_COUNT; i++)
@@ -393,7 +376,7 @@ namespace Labs.Games.RGC.Components
         /* ------------------------------------------------- */
         #region Draw
         /// <summary>
-        /// The gun lit from the planet's centre outwards, then its bolts as camera-facing quads.
+        /// The gun lit from the planet's centre outwards; its bolts are drawn by the laser bolt renderer.
         /// </summary>
         public override void DrawGameEntity(GameTime gameTime)
         {
@@ -403,31 +386,6 @@ namespace Labs.Games.RGC.Components
             Matrix world = OrientationToPlanet;
             world.Translation = Vector3.Zero;
             Render.DrawModel(RGC, railGunModel, world, AbsolutePosition);
-
-            RGC.GraphicsDevice.VertexDeclaration = boltDeclaration;
-            RGC.GraphicsDevice.RenderState.AlphaBlendEnable = true;
-            RGC.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
-            RGC.GraphicsDevice.RenderState.DestinationBlend = Blend.One;
-            RGC.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
-            boltEffect.View = RGC.MatrixContainer.ViewMatrix;
-            boltEffect.Projection = RGC.MatrixContainer.ProjectionMatrix;
-            foreach (LaserBolt lb in LaserBolts)
-            {
-                if (lb.Visible)
-                {
-                    boltEffect.World = lb.OrientationToPlanet;
-                    boltEffect.Begin();
-                    foreach (EffectPass pass in boltEffect.CurrentTechnique.Passes)
-                    {
-                        pass.Begin();
-                        RGC.GraphicsDevice.DrawUserPrimitives(PrimitiveType.TriangleList, boltQuad, 0, 2);
-                        pass.End();
-                    }
-                    boltEffect.End();
-                }
-            }
-            RGC.GraphicsDevice.RenderState.DepthBufferWriteEnable = true;
-            RGC.GraphicsDevice.RenderState.AlphaBlendEnable = false;
             base.DrawGameEntity(gameTime);
         }
         #endregion
