@@ -8,51 +8,24 @@ namespace Labs.Games.RGC.Tests
 {
     /// <summary>
     /// The player's rail gun through the game: a new game starts in play, the script drives the
-    /// pad, and a probe component looks at (or pokes) the game once a frame before the gun's
-    /// own update.
+    /// pad, and a FrameAction looks at (or pokes) the game once a frame before the gun's own
+    /// update.
     /// </summary>
     public class PlayerTests
     {
-        /// <summary>
-        /// Runs a callback each frame. Shielded keeps the shield up, so stray enemy fire and
-        /// pods cost no lives in tests that are not about hits.
-        /// </summary>
-        class Probe : GameComponent
-        {
-            readonly RailGunCharlie rgc;
-            readonly Action<RailGunCharlie, int> onFrame;
-            int frame;
-            public bool Shielded;
-
-            public Probe(RailGunCharlie game, Action<RailGunCharlie, int> onFrame) : base(game)
-            {
-                rgc = game;
-                this.onFrame = onFrame;
-                Shielded = true;
-            }
-
-            public override void Update(GameTime gameTime)
-            {
-                frame++;
-                if (Shielded && rgc.CharlieShield != null)
-                {
-                    rgc.CharlieShield.Alpha = 1f;
-                }
-                if (onFrame != null)
-                {
-                    onFrame(rgc, frame);
-                }
-            }
-        }
-
         static string Play(string script, Action<RailGunCharlie, int> onFrame, bool shielded, out RailGunCharlie game)
         {
-            return GameRunner.Run("1 A\n" + script, GameRunner.NewSaveRoot(), g =>
+            // Counted from 1; shielded keeps the shield up, so stray enemy fire and pods cost no
+            // lives in tests that are not about hits.
+            int frame = 0;
+            return GameRunner.Run("1 A\n" + script, GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 1, r =>
             {
-                Probe probe = new Probe(g, onFrame);
-                probe.Shielded = shielded;
-                g.Components.Add(probe);
-            }, out game);
+                frame++;
+                if (shielded)
+                    r.CharlieShield.Alpha = 1f;
+                if (onFrame != null)
+                    onFrame(r, frame);
+            })), out game);
         }
 
         static string Play(string script, Action<RailGunCharlie, int> onFrame, out RailGunCharlie game)
@@ -243,8 +216,9 @@ namespace Labs.Games.RGC.Tests
             GameRunner.Run("1 A\n60\n", GameRunner.NewSaveRoot(), g =>
             {
                 // After every other update, before the frame is drawn.
-                Probe probe = new Probe(g, (r, f) =>
+                FrameAction probe = new FrameAction(g, 1, r =>
                 {
+                    r.CharlieShield.Alpha = 1f;
                     r.PlayerRailGun.AddShadow(r.PlayerRailGun.SurfaceOrientationToPlanet);
                     System.Collections.Generic.List<GameEntity> shadows = (System.Collections.Generic.List<GameEntity>)typeof(ShadowRenderer)
                         .GetField("Shadows", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(r.ShadowRenderer);
