@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
+using Labs.Games.RGC.AI;
 using Labs.Games.RGC.Entity;
 
 namespace Labs.Games.RGC.Components
@@ -106,16 +107,8 @@ namespace Labs.Games.RGC.Components
                     continue;
                 }
 
-                Vector2 offset = ge.PositionXY - player.PositionXY;
-                // X wraps round the planet: take the shorter way.
-                if (offset.X > 0.5f)
-                {
-                    offset.X -= 1f;
-                }
-                else if (offset.X < -0.5f)
-                {
-                    offset.X += 1f;
-                }
+                // X wraps round the planet: the shorter way.
+                Vector2 offset = EnemyBehaviour.GetOffset(player.PositionXY, ge.PositionXY);
                 offset.Y *= 0.25f;
 
                 Vector2 blip = new Vector2(Vector2.Dot(offset, right), -Vector2.Dot(offset, forward)) * (RADIUS / RANGE);
