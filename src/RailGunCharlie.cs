@@ -126,7 +126,7 @@ namespace Labs.Games.RGC
         /// Creates every component. The planet and the radar come first, because the renderers'
         /// constructors place rocks on the planet and put enemies on the radar. They are added in
         /// update and draw order: the player before the camera, the camera before the matrices,
-        /// the sky box drawn first and the score and fader last.
+        /// and the score and fader last; only the sky box is drawn before all of them.
         /// </summary>
         protected override void Initialize()
         {
@@ -167,6 +167,8 @@ namespace Labs.Games.RGC
             Sun.Position = new Vector3(0f, 100000f, -500000f);
             Sun.Enabled = true;
             Sun.Visible = true;
+            // The sky box writes no depth and covers whatever was drawn before it.
+            SkyBox.DrawOrder = -1;
 
             gameplayComponents.AddRange(new GameComponent[] {
                 PlayerRailGun, Planet, ShadowRenderer, RockPillarRenderer, RockRenderer, PodRenderer,

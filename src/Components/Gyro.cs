@@ -187,7 +187,7 @@ namespace Labs.Games.RGC.Components
             int i;
             for(i = 24 + RGC.Rnd.Next(24); i > 0; i--)
             {
-                RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(lb.Position, 10.0f);
+                RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(lb.AbsolutePosition - RGC.Planet.Position, 10.0f);
             }
             float greyLevel = 0.2f + (float)RGC.Rnd.NextDouble() * 0.5f;
             if (RGC.Rnd.Next(4) == 1)

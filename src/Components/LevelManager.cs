@@ -226,7 +226,8 @@ namespace Labs.Games.RGC.Components
         public override void Update(GameTime gameTime)
         {
             bannerTime -= gameTime.ElapsedGameTime.TotalSeconds;
-            if (!levelEnding && LevelData != null)
+            // Once the last life is lost the game is over: the level does not end after it.
+            if (!levelEnding && LevelData != null && RGC.PlayerRailGun.Lives > 0)
             {
                 SpawnMissingAliens();
                 CheckMutation();

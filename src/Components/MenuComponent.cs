@@ -58,7 +58,8 @@ namespace Labs.Games.RGC.Components
         }
 
         /// <summary>
-        /// Replaces what the menu shows, selecting its first item.
+        /// Replaces what the menu shows, selecting its first item. A control already held as it
+        /// opens is no new press.
         /// </summary>
         public void Show(string title, List<MenuItem> items, OptionSelectionHandler back, HighScoreContainer table)
         {
@@ -67,6 +68,7 @@ namespace Labs.Games.RGC.Components
             Back = back;
             Table = table;
             SelectedIndex = 0;
+            previousState = GamePad.GetState(PlayerIndex.One);
         }
         #endregion
         /* ------------------------------------------------- */

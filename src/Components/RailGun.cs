@@ -114,6 +114,8 @@ namespace Labs.Games.RGC.Components
         {
             LaserBolts = new List<LaserBolt>(BOLT_COUNT);
             BoundingSphereRadius = BOUNDING_RADIUS;
+            // Play resuming takes the pad as it is, so a button held through the fade is no press.
+            EnabledChanged += delegate { previousPad = GamePad.GetState(PlayerIndex.One); };
         }
 
         /// <summary>
@@ -132,13 +134,14 @@ namespace Labs.Games.RGC.Components
         }
 
         /// <summary>
-        /// Three lives and three smart bombs, the score back to zero, and the first level's
-        /// placement.
+        /// Three lives and three smart bombs, the score back to zero, no smart bomb in flight, and
+        /// the first level's placement.
         /// </summary>
         public void NewGame()
         {
             Lives = 3;
             SmartBombs = 3;
+            RGC.SmartBombRenderer.PlasmaSpheres.Clear();
             RGC.ScoreManager.Reset();
             NewLevel();
         }
@@ -176,9 +179,9 @@ namespace Labs.Games.RGC.Components
         /* ------------------------------------------------- */
         #region Hits
         /// <summary>
-        /// Called when an enemy bolt or a collision reaches the gun. The shield flashes up; a hit
-        /// while the shield is already up from the last one is absorbed, any other costs a life,
-        /// and the last life ends the game.
+        /// Called when an enemy bolt or a collision reaches the gun. A hit while the shield is up
+        /// is absorbed and leaves it fading as it was; any other costs a life and raises the
+        /// shield, and the last life ends the game.
         /// </summary>
         public void HitSomething()
         {
@@ -187,11 +190,11 @@ namespace Labs.Games.RGC.Components
                 return;
             }
             bool shielded = RGC.CharlieShield.Visible && RGC.CharlieShield.Alpha > 0f;
-            ShowShield();
             if (shielded)
             {
                 return;
             }
+            ShowShield();
 
             Lives--;
             RGC.SoundManager.PlayCue("Large Explosion");

@@ -190,22 +190,24 @@ namespace Labs.Games.RGC.Components
                 RGC.SoundManager.PlayCue("AlienScream1");
             }
 
+            // The effect position is relative to the planet centre, for a bolt or the swarmer itself.
+            Vector3 effectLocation = lb.AbsolutePosition - RGC.Planet.Position;
             int count = 8 + RGC.Rnd.Next(8);
             for (int i = 0; i < count; i++)
             {
-                RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(lb.Position, 10f);
+                RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(effectLocation, 10f);
             }
             float red = 0.2f + ((float)RGC.Rnd.NextDouble() * 0.5f);
 
             if (RGC.Rnd.Next(8) == 1)
             {
-                RGC.ExplosionRenderer.SpawnDiskExplosion(lb.Position, 10f);
+                RGC.ExplosionRenderer.SpawnDiskExplosion(effectLocation, 10f);
             }
 
-            RGC.ExplosionRenderer.SpawnCloudExplosion(lb.Position, new Vector4(red, red, red, 1)*RGC.Planet.SkyColourVivid, 3.0, 16);
-            RGC.ExplosionRenderer.SpawnCloudExplosion(lb.Position, new Vector4(red * 0.4f, red * 0.4f, red * 0.4f, 1) * RGC.Planet.SkyColourVivid, 3.0, 14);
+            RGC.ExplosionRenderer.SpawnCloudExplosion(effectLocation, new Vector4(red, red, red, 1)*RGC.Planet.SkyColourVivid, 3.0, 16);
+            RGC.ExplosionRenderer.SpawnCloudExplosion(effectLocation, new Vector4(red * 0.4f, red * 0.4f, red * 0.4f, 1) * RGC.Planet.SkyColourVivid, 3.0, 14);
 
-            RGC.ExplosionRenderer.SpawnCloudExplosionbyIndex(lb.Position, new Vector4(1, 1, red, 1) * RGC.Planet.SkyColourVivid, 1.0, 8f, 8);
+            RGC.ExplosionRenderer.SpawnCloudExplosionbyIndex(effectLocation, new Vector4(1, 1, red, 1) * RGC.Planet.SkyColourVivid, 1.0, 8f, 8);
         }
 
         private void AdjustFlyingDirection(GameEntity target, float timeFraction)

@@ -54,14 +54,13 @@ namespace Labs.Games.RGC.Helper
             string last = "";
             string cname = name.ToString();
             string temp;
-            // Letters are read from the cname snapshot by position i, but they are removed from
-            // name. After the first removal the two strings no longer line up, so later
-            // comparisons are made against letters that have shifted.
-            for (int i = startpos; i < name.Length; i++)
+            // Letters are read from the cname snapshot by position i; in name, every letter removed
+            // so far stood before i, so the same letter stands that many places earlier.
+            for (int i = startpos; i < cname.Length; i++)
             {
                 temp = cname.Substring(i, 1);
                 if (temp.CompareTo(last) == 0)
-                    name.Remove(i, 1);
+                    name.Remove(i - (cname.Length - name.Length), 1);
                 last = temp;
             }
 

@@ -81,6 +81,44 @@ namespace Labs.Games.RGC.Tests
         }
 
         [Fact]
+        public void ALastLifeLostAsTheLastAlienDiesEndsTheGameWithOneRow()
+        {
+            RailGunCharlie game;
+            GameRunner.Run("1 A\n200\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 10, r =>
+            {
+                if (r.LevelManager.Level > 1 || r.PlayerRailGun.Lives == 0)
+                    return;
+                r.CharlieShield.Alpha = 1f;
+                KillAliens(r, 0);
+                if (r.LevelManager.GetAliensLeft() == 0)
+                {
+                    r.ScoreManager.Score = 50000;
+                    r.PlayerRailGun.Lives = 1;
+                    r.CharlieShield.Alpha = 0f;
+                    r.PlayerRailGun.HitSomething();
+                }
+            })), out game);
+
+            Assert.Equal(RailGunCharlie.GameStates.GameOver, game.GameState);
+            Assert.Equal(1, game.LevelManager.Level);
+            Assert.Single(game.HighScores.HighScores, s => s.Score == 50000);
+        }
+
+        [Fact]
+        public void PlanetNamesDropTheBodysRepeatedLetters()
+        {
+            // Level 6's planet is "goooigoa" before its repeated letters go.
+            RailGunCharlie game;
+            string output = GameRunner.Run("1 A\n10\nshot\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 5, r =>
+            {
+                if (r.LevelManager.Level == 1)
+                    r.LevelManager.StartLevel(6);
+            })), out game);
+
+            Assert.Contains("[640,240] LEVEL 6\n[640,280] Goigoa\n", output);
+        }
+
+        [Fact]
         public void TheLevelDoesNotEndWhileAWinkleLives()
         {
             RailGunCharlie game;

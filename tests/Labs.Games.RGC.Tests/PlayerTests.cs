@@ -127,30 +127,36 @@ namespace Labs.Games.RGC.Tests
         }
 
         [Fact]
-        public void AHitFlashesTheShieldAndCostsOneLife()
+        public void AHitCostsALifeAndRaisesTheShieldWhichAbsorbsHitsWithoutReArming()
         {
-            int before = -1, after = -1, afterSecond = -1;
-            bool shieldShown = false;
+            // For each of three hits: lives and shield alpha before and after.
+            int[] livesBefore = new int[3], livesAfter = new int[3];
+            float[] alphaBefore = new float[3], alphaAfter = new float[3];
+            int hits = 0;
             RailGunCharlie game;
-            Play("120\n", (g, f) =>
+            Play("240\n", (g, f) =>
             {
-                if (before < 0 && f > 60)
-                {
-                    // Whatever raised the shield before, it is down for this hit.
+                // The first at 61 with the shield dropped, the second half a second later, the
+                // third once the shield has faded.
+                if (hits == 3 || f < 61 || (hits == 1 && f < 91) || (hits == 2 && g.CharlieShield.Visible))
+                    return;
+                if (hits == 0)
                     g.CharlieShield.Alpha = 0f;
-                    before = g.PlayerRailGun.Lives;
-                    g.PlayerRailGun.HitSomething();
-                    after = g.PlayerRailGun.Lives;
-                    shieldShown = g.CharlieShield.Visible && g.CharlieShield.Alpha == 1f;
-                    g.PlayerRailGun.HitSomething();
-                    afterSecond = g.PlayerRailGun.Lives;
-                }
+                livesBefore[hits] = g.PlayerRailGun.Lives;
+                alphaBefore[hits] = g.CharlieShield.Alpha;
+                g.PlayerRailGun.HitSomething();
+                livesAfter[hits] = g.PlayerRailGun.Lives;
+                alphaAfter[hits] = g.CharlieShield.Alpha;
+                hits++;
             }, false, out game);
 
-            Assert.Equal(before - 1, after);
-            Assert.True(shieldShown);
-            // The shield still up absorbs a second hit.
-            Assert.Equal(after, afterSecond);
+            Assert.Equal(3, hits);
+            Assert.Equal(livesBefore[0] - 1, livesAfter[0]);
+            Assert.Equal(1f, alphaAfter[0]);
+            Assert.Equal(livesBefore[1], livesAfter[1]);
+            Assert.InRange(alphaAfter[1], 0.01f, 0.99f);
+            Assert.Equal(alphaBefore[1], alphaAfter[1]);
+            Assert.Equal(livesBefore[2] - 1, livesAfter[2]);
         }
 
         [Fact]

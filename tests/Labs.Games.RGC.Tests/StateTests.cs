@@ -101,6 +101,40 @@ namespace Labs.Games.RGC.Tests
         }
 
         [Fact]
+        public void ASmartBombInFlightEndsWithItsGame()
+        {
+            // B, then Quit from the pause menu and Play again.
+            string script = Press("A", 1) + "60\n" + Press("B", 1) + Press("Start", 1) + Fade
+                + Press("DPadDown", 2) + Press("A", 1) + Fade + Press("A", 1) + "180\nshot\n";
+            RailGunCharlie game;
+            string output = GameRunner.Run(script, out game);
+
+            Assert.Contains("[640,240] LEVEL 1", output);
+            Assert.Equal(0, game.ScoreManager.Score);
+            Assert.DoesNotContain("thunder 2", output);
+        }
+
+        [Fact]
+        public void AStickHeldAsTheMenuOpensIsNoNewPress()
+        {
+            RailGunCharlie game;
+            string output = GameRunner.Run("1 A\n60 LeftThumbstickUp\n1 Start LeftThumbstickUp\n40 LeftThumbstickUp\nshot\n", out game);
+
+            Assert.Contains("[640,100] PAUSED\n[400,180] >\n[440,180] Resume", output);
+        }
+
+        [Fact]
+        public void BHeldFromThePauseMenuIntoPlayFiresNoSmartBomb()
+        {
+            RailGunCharlie game;
+            string output = GameRunner.Run(Press("A", 1) + "60\n" + Press("Start", 1) + Fade + "40 B\nshot\n", out game);
+
+            Assert.Equal(RailGunCharlie.GameStates.Playing, game.GameState);
+            Assert.Equal(3, game.PlayerRailGun.SmartBombs);
+            Assert.Contains("SMART BOMBS 3", output);
+        }
+
+        [Fact]
         public void AScoreThatMakesTheTableGoesInAtGameOverAndStaysAfterARestart()
         {
             string saveRoot = GameRunner.NewSaveRoot();
