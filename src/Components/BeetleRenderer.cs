@@ -76,9 +76,7 @@ namespace Labs.Games.RGC.Components
         /// </summary>
         public void Reset()
         {
-            // This walks only the list built by the last Update, so beetles enabled since then are
-            // not disabled.
-            foreach (Beetle beetle in EnabledBeetles)
+            foreach (Beetle beetle in Beetles)
             {
                 beetle.Enabled = false;
                 beetle.Visible = false;

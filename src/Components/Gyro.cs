@@ -122,6 +122,7 @@ namespace Labs.Games.RGC.Components
                                 this.Kaboom(lb);
                                 Enabled = false;
                                 Visible = false;
+                                return;
                             }
                         }
                     }
@@ -142,6 +143,7 @@ namespace Labs.Games.RGC.Components
                                 this.Kaboom(this);
                                 Enabled = false;
                                 Visible = false;
+                                return;
                             }
                         }
                     }

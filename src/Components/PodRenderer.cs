@@ -541,12 +541,13 @@ namespace Labs.Games.RGC.Components
             }
 
             // Until release, the pod rides with the transport; the renderer's falling physics in
-            // the same frame are overwritten here on the next update.
+            // the same frame, its altitude and its speed, are overwritten here on the next update.
             if (InsideTransport)
             {
                 ReleaseTime -= gameTime.ElapsedGameTime.TotalSeconds;
                 PositionXY = Merciless.PositionXY;
                 Altitude = Merciless.Altitude;
+                AltitudeAccel = 0f;
 
                 if (ReleaseTime < 0d)
                 {

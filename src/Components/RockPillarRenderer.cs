@@ -102,7 +102,7 @@ namespace Labs.Games.RGC.Components
                 PillarModel = Game.Content.Load<InstancedModel>(@"FBX/Planets/InstanceModels/pillar" + modelIdx);
             }
             skew = -1;
-            int pillarCount = (Rocks.Count << 1) + rnd.Next(Rocks.Count << 1);
+            int pillarCount = (Rocks.Count >> 1) + rnd.Next(Rocks.Count >> 1);
             RockPillar previous = null;
             foreach (RockPillar rock in Rocks)
             {

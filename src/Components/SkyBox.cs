@@ -286,7 +286,7 @@ namespace Labs.Games.RGC.Components
 
             if (ShowMilkyWay)
             {
-                this.GraphicsDevice.RenderState.CullMode = CullMode.CullCounterClockwiseFace;
+                this.GraphicsDevice.RenderState.CullMode = CullMode.None;
                 // The band turns 4 radians per minute of game time around Y and is tilted -0.5
                 // radians about X.
                 Render.DrawModel(this.RGC, MilkyWayModel, Matrix.CreateRotationY(-(float)gameTime.TotalGameTime.TotalMinutes * 4) * Matrix.CreateRotationX(-0.5f) * Matrix.CreateScale(25000, 25000, 25000), new Vector3(0, 2000, 0));

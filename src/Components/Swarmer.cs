@@ -118,6 +118,9 @@ namespace Labs.Games.RGC.Components
                             if (Life <= 0)
                             {
                                 Kaboom(lb);
+                                this.Enabled = false;
+                                this.Visible = false;
+                                return;
                             }
                         }
                     }
@@ -174,6 +177,7 @@ namespace Labs.Games.RGC.Components
                                 Kaboom(this);
                                 this.Enabled = false;
                                 this.Visible = false;
+                                return;
                             }
                         }
                     }

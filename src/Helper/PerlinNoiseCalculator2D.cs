@@ -35,7 +35,7 @@ namespace Labs.Games.RGC.Helper
 
         public float GetTextureValueAt(Vector2 position)
         {
-            Vector2.Clamp(position, Vector2.Zero, MaxWidthHeight);
+            position = Vector2.Clamp(position, Vector2.Zero, MaxWidthHeight);
             return PerlinNoise_2D(position) * Amplitude;
         }
 

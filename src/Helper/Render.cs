@@ -166,9 +166,10 @@ namespace Labs.Games.RGC.Helper
                 foreach (BasicEffect beffect in modelMesh.Effects)
                 {
                     beffect.EnableDefaultLighting();
-                    // The light points along the model's position vector, which is zero-length at
-                    // the origin and then normalizes to NaN.
-                    beffect.DirectionalLight0.Direction = Vector3.Normalize(position);
+                    // The light points along the model's position vector; at the origin, where that
+                    // vector cannot be normalized, the default light's direction stays.
+                    if (position != Vector3.Zero)
+                        beffect.DirectionalLight0.Direction = Vector3.Normalize(position);
                     beffect.DirectionalLight0.Enabled = true;
 
                     beffect.Alpha = (float)(beffect.Alpha   * alphaAttenuation);

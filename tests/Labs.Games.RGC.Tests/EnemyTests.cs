@@ -272,6 +272,19 @@ namespace Labs.Games.RGC.Tests
             Assert.Equal(scoreBefore + killed * adjusted, game.ScoreManager.Score);
         }
 
+        /// <summary>
+        /// The first enabled swarmer, left alone: no other swarmer or winkle is there to be hit
+        /// and scored with it.
+        /// </summary>
+        static Swarmer Alone(RailGunCharlie r)
+        {
+            Swarmer swarmer = (Swarmer)r.NoxinSwarmerRenderer.EnabledSwarmers[0];
+            foreach (Swarmer other in r.NoxinSwarmerRenderer.Swarmers)
+                other.Enabled = other == swarmer;
+            r.WinkleRenderer.Winkles.ForEach(w => w.Enabled = false);
+            return swarmer;
+        }
+
         [Fact]
         public void ASwarmerKilledByASmartBombScoresOnce()
         {
@@ -282,12 +295,7 @@ namespace Labs.Games.RGC.Tests
             {
                 if (f == 1)
                 {
-                    swarmer = (Swarmer)r.NoxinSwarmerRenderer.EnabledSwarmers[0];
-                    // Alone, so that the sphere takes no neighbour of its group with it.
-                    foreach (Swarmer other in r.NoxinSwarmerRenderer.Swarmers)
-                        other.Enabled = other == swarmer;
-                    foreach (GameEntity winkle in r.WinkleRenderer.Winkles)
-                        winkle.Enabled = false;
+                    swarmer = Alone(r);
                     sphere = new PlasmaSphereEntity(r);
                     sphere.AssociatedPlanetoid = r.Planet;
                     sphere.Enabled = true;
@@ -304,6 +312,27 @@ namespace Labs.Games.RGC.Tests
                 }
                 else
                     sphere.Enabled = false;
+            });
+
+            Assert.False(swarmer.Enabled);
+            Assert.Equal(scoreBefore + expected, game.ScoreManager.Score);
+        }
+
+        [Fact]
+        public void TwoBoltsAtOnceKillASwarmerOnce()
+        {
+            Swarmer swarmer = null;
+            int scoreBefore = 0, expected = 0;
+            RailGunCharlie game = Play(30, (r, f) =>
+            {
+                if (f == 10)
+                {
+                    swarmer = Alone(r);
+                    scoreBefore = r.ScoreManager.Score;
+                    expected = Adjusted(r, swarmer.Score);
+                    Shoot(r, swarmer);
+                    Shoot(r, swarmer);
+                }
             });
 
             Assert.False(swarmer.Enabled);

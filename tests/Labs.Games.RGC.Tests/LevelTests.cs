@@ -35,6 +35,7 @@ namespace Labs.Games.RGC.Tests
         public void PodsFallFromTheMercilessBounceAndDrift()
         {
             float lowest = float.MaxValue;
+            float? speedAtRelease = null;
             bool bounced = false;
             RailGunCharlie game;
             GameRunner.Run("1 A\n900\n", GameRunner.NewSaveRoot(), g => g.Components.Add(new FrameAction(g, 2, r =>
@@ -44,6 +45,7 @@ namespace Labs.Games.RGC.Tests
                 Pod pod = r.PodRenderer.Pods[0];
                 if (!pod.InsideTransport)
                 {
+                    speedAtRelease = speedAtRelease ?? pod.AltitudeAccel;
                     lowest = System.Math.Min(lowest, pod.Altitude);
                     bounced |= pod.Altitude < 1000f && pod.AltitudeAccel > 0f;
                 }
@@ -51,6 +53,8 @@ namespace Labs.Games.RGC.Tests
 
             Pod first = game.PodRenderer.Pods[0];
             Assert.False(first.InsideTransport);
+            // Gravity starts at the release, not while the pod rides inside the Merciless.
+            Assert.True(speedAtRelease > -1f, "speed at release " + speedAtRelease);
             Assert.True(lowest < 500f);
             Assert.True(bounced);
             Assert.NotEqual(game.PodRenderer.Merciless.PositionXY, first.PositionXY);

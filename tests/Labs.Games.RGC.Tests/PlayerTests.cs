@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Labs.Games.RGC.Components;
 using Labs.Games.RGC.Entity;
 using Xunit;
@@ -124,6 +125,9 @@ namespace Labs.Games.RGC.Tests
             Assert.Equal(0, game.PlayerRailGun.SmartBombs);
             Assert.Equal(3, game.SmartBombRenderer.PlasmaSpheres.Count);
             Assert.Contains("SMART BOMBS 0", output);
+            // The shards are drawn at the origin of their world matrix, and still lit.
+            BasicEffect shard = (BasicEffect)game.Content.Load<Model>("FBX/Charlie/SmartBomb/shard").Meshes[0].Effects[0];
+            Assert.False(float.IsNaN(shard.DirectionalLight0.Direction.X));
         }
 
         [Fact]
@@ -193,10 +197,14 @@ namespace Labs.Games.RGC.Tests
                     gyro = g.GyroRenderer.Gyros.Find(x => x.Enabled);
                     scoreBefore = g.ScoreManager.Score;
                 }
-                // One of the gun's own bolts, left where the gyro is, each frame until it dies.
-                LaserBolt bolt = g.PlayerRailGun.LaserBolts.Find(b => !b.Enabled);
-                if (gyro.Enabled && bolt != null)
-                    bolt.Spawn(gyro.AbsolutePosition - g.Planet.Position, Vector3.Zero, 1.0, g.Planet);
+                // Three of the gun's own bolts, left where the gyro is, each frame until it dies:
+                // the bolts after the one that kills it do not kill it again.
+                for (int i = 0; i < 3; i++)
+                {
+                    LaserBolt bolt = g.PlayerRailGun.LaserBolts.Find(b => !b.Enabled);
+                    if (gyro.Enabled && bolt != null)
+                        bolt.Spawn(gyro.AbsolutePosition - g.Planet.Position, Vector3.Zero, 1.0, g.Planet);
+                }
             }, out game);
 
             Assert.False(gyro.Enabled);

@@ -145,10 +145,12 @@ namespace Labs.Games.RGC.Tests
                 r.GameOver();
             })), out game);
 
-            string row = "[360,244] 2\n[440,244] " + game.GamerTag + "\n[760,244] 1\n[960,244] 300000";
+            // Made on Normal, it weighs three times its score and ranks above Ace's 500000, seeded
+            // on Very Easy.
+            string row = "[360,212] 1\n[440,212] " + game.GamerTag + "\n[760,212] 1\n[960,212] 300000";
             Assert.Contains("[640,100] GAME OVER", output);
-            Assert.Contains("[280,244] NEW\n" + row, output);
-            Assert.Contains("[440,276] Blaze", output);
+            Assert.Contains("[280,212] NEW\n" + row, output);
+            Assert.Contains("[440,244] Ace", output);
             Assert.Equal(10, game.HighScores.HighScores.Count);
 
             output = GameRunner.Run(Press("DPadDown", 2) + Press("A", 1) + Fade + "shot\n", saveRoot, null, out game);

@@ -56,8 +56,8 @@ namespace Labs.Games.RGC.Entity.HighScore
 
         public void InsertHighScore()
         {
-            // Uses the three-argument constructor, unlike the four-argument seeds.
-            LastInserted = new HighScore(RGC.ScoreManager.Score, RGC.GamerTag, RGC.LevelManager.Level);
+            // The difficulty is the Difficulty option's step, the one its DifficultyScale label shows.
+            LastInserted = new HighScore(RGC.ScoreManager.Score, RGC.GamerTag, RGC.LevelManager.Level, (int)(RGC.Options.Difficulty.ScalarValue * RGC.Options.Difficulty.ScalarIterations + 0.001f));
             HighScores.Add(LastInserted);
             HighScores.Sort();
 
