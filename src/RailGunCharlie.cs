@@ -473,9 +473,7 @@ namespace Labs.Games.RGC
         {
             if (option == Options.Difficulty)
             {
-                int last = Options.DifficultyScale.Length - 1;
-                // The small margin keeps a value reached by float steps, e.g. 0.6f, on its label.
-                return Options.DifficultyScale[Math.Min(last, (int)(option.ScalarValue * last + 0.001f))];
+                return Options.DifficultyScale[Math.Min(Options.DifficultyScale.Length - 1, Options.DifficultyStep)];
             }
             switch (option.Type)
             {

@@ -56,8 +56,7 @@ namespace Labs.Games.RGC.Entity.HighScore
 
         public void InsertHighScore()
         {
-            // The difficulty is the Difficulty option's step, the one its DifficultyScale label shows.
-            LastInserted = new HighScore(RGC.ScoreManager.Score, RGC.GamerTag, RGC.LevelManager.Level, (int)(RGC.Options.Difficulty.ScalarValue * RGC.Options.Difficulty.ScalarIterations + 0.001f));
+            LastInserted = new HighScore(RGC.ScoreManager.Score, RGC.GamerTag, RGC.LevelManager.Level, RGC.Options.DifficultyStep);
             HighScores.Add(LastInserted);
             HighScores.Sort();
 

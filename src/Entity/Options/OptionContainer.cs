@@ -108,6 +108,15 @@ namespace Labs.Games.RGC.Entity.Options
             set { difficultyScale = value; }
         }
 
+        /// <summary>
+        /// The Difficulty option's step, the index of its DifficultyScale label. The small margin
+        /// keeps a value reached by float steps, e.g. 0.6f, on its step.
+        /// </summary>
+        public int DifficultyStep
+        {
+            get { return (int)(Difficulty.ScalarValue * (DifficultyScale.Length - 1) + 0.001f); }
+        }
+
         public List<Option> AvailableOptions
         {
             get { return availableOptions;  }
