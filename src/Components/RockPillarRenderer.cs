@@ -58,7 +58,7 @@ namespace Labs.Games.RGC.Components
             for (int i = 0; i < SIZE; i++)
             {
                 RockPillar rock = new RockPillar(game, 0, AssociatedPlanetoid);
-                Rocks.Add((GameEntity)rock);
+                Rocks.Add(rock);
             }
             EnabledChanged += new EventHandler(RockPillarRenderer_EnabledChanged);
             VisibleChanged += new EventHandler(RockPillarRenderer_VisibleChanged);
@@ -85,7 +85,7 @@ namespace Labs.Games.RGC.Components
             foreach (RockPillar rock in Rocks)
             {
                 // Removing first keeps pillars from the previous layout off the radar.
-                RGC.Radar.GameEntities.Remove((GameEntity)rock);
+                RGC.Radar.GameEntities.Remove(rock);
                 rock.Enabled = false;
                 rock.Visible = false;
             }
@@ -115,11 +115,11 @@ namespace Labs.Games.RGC.Components
                     rock.Visible = true;
                     rock.Enabled = true;
                     rock.Initialise(rnd.Next(100000), AssociatedPlanetoid);
-                    EnabledRocks.Add((GameEntity)rock);
+                    EnabledRocks.Add(rock);
                     // Remove before Add stops a pillar from being listed twice. Only leaders are
                     // put on the radar; followers never are.
-                    RGC.Radar.GameEntities.Remove((GameEntity)rock);
-                    RGC.Radar.GameEntities.Add((GameEntity)rock);
+                    RGC.Radar.GameEntities.Remove(rock);
+                    RGC.Radar.GameEntities.Add(rock);
                     pillarCount--;
                     if (pillarCount < 1)
                     {
@@ -144,7 +144,7 @@ namespace Labs.Games.RGC.Components
                     // smaller.
                     rock.Scale = previous.Scale * (float)rnd.NextDouble() * 0.9f;
                     rock.TranslatePositionXY();
-                    EnabledRocks.Add((GameEntity)rock);
+                    EnabledRocks.Add(rock);
                     pillarCount--;
                     if (pillarCount < 1)
                     {
@@ -185,7 +185,7 @@ namespace Labs.Games.RGC.Components
         {
             foreach (RockPillar rock in Rocks)
             {
-                RGC.Radar.GameEntities.Remove((GameEntity)rock);
+                RGC.Radar.GameEntities.Remove(rock);
                 rock.Enabled = false;
                 rock.Visible = false;
             }
@@ -207,7 +207,7 @@ namespace Labs.Games.RGC.Components
                     // rock renderer does this in mutant mode instead.
                     if (rock.DistanceToPlayer < RGC.VisualDistance || AssociatedPlanetoid.RenderMode == Planetoid.RenderModes.spaceside)
                     {
-                        VisibleRocks.Add((GameEntity)rock);
+                        VisibleRocks.Add(rock);
                     }
                 }
             }

@@ -54,7 +54,7 @@ namespace Labs.Games.RGC.Components
             for (int i = 0; i < SIZE; i++)
             {
                 Rock rock = new Rock(game, 0, AssociatedPlanetoid);
-                Rocks.Add((GameEntity)rock);
+                Rocks.Add(rock);
             }
             EnabledChanged += new EventHandler(RockRenderer_EnabledChanged);
             VisibleChanged += new EventHandler(RockRenderer_VisibleChanged);
@@ -84,7 +84,7 @@ namespace Labs.Games.RGC.Components
             {
                 rock.Enabled = false;
                 rock.Visible = false;
-                RGC.Radar.GameEntities.Remove((GameEntity)rock);
+                RGC.Radar.GameEntities.Remove(rock);
             }
         }
 
@@ -128,7 +128,7 @@ namespace Labs.Games.RGC.Components
                     rock.PositionXY += new Vector2((float)(rnd.NextDouble() / 100.0) - (float)(rnd.NextDouble() / 100.0), (float)(rnd.NextDouble() / 100.0) - (float)(rnd.NextDouble() / 100.0));
                     rock.TranslatePositionXY();
                 }
-                EnabledRocks.Add((GameEntity)rock);
+                EnabledRocks.Add(rock);
                 pillarCount--;
                 if (pillarCount < 1)
                 {

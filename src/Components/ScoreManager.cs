@@ -133,7 +133,7 @@ namespace Labs.Games.RGC.Components
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
                 Vector2 scorePosition = new Vector2(RGC.Radar.Position.X + 320, RGC.Radar.Position.Y + 160);
 
-                spriteBatch.DrawString(RGC.ScoreFont, displayScoreStr.ToString(), scorePosition, new Color(Colour), 0, displayMeasureCentre, 0.8f, SpriteEffects.None, 1f);
+                spriteBatch.DrawString(RGC.ScoreFont, displayScoreStr, scorePosition, new Color(Colour), 0, displayMeasureCentre, 0.8f, SpriteEffects.None, 1f);
                 spriteBatch.End();
             }
 

@@ -44,7 +44,7 @@ namespace Labs.Games.RGC.Components
         public RailGunCharlie.GameStates GameStateOnFade { get; set; }
 
         public ScreenFader(RailGunCharlie game)
-            : base(game as Game)
+            : base(game)
         {
             RGC = game;
             // Starts fully covered with black and fading out, so the first frames reveal the

@@ -207,7 +207,7 @@ namespace Labs.Games.RGC.Components
                     //decide orientation and scale.
                     Matrix shardTransform = Matrix.CreateFromYawPitchRoll((float)pse.Shard_angle[i], -(float)pse.Shard_angle[i], -(float)pse.Shard_angle[i]) * Matrix.CreateScale(pse.Shard_scale[i] * pse.Shard_scale[i] * 0.5f);
                     //And render..
-                    Render.DrawModel(RGC, shard, shardTransform * pse.OrientationToPlanet, Vector3.Zero, (1f + (float)Math.Sin((double)pse.Shard_angle[i])));
+                    Render.DrawModel(RGC, shard, shardTransform * pse.OrientationToPlanet, Vector3.Zero, (1f + (float)Math.Sin(pse.Shard_angle[i])));
 
                 }
                 

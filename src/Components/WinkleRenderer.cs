@@ -209,7 +209,7 @@ namespace Labs.Games.RGC.Components
             {
                 // When the pool is used up this returns null, and the rest of the group is skipped
                 // without any error.
-                Winkle winkle = (Winkle)FindFreeWinkle();
+                Winkle winkle = FindFreeWinkle();
                 if (winkle != null)
                 {
                     // This local rnd hides the seeded field on purpose in effect: these draws come
@@ -217,7 +217,7 @@ namespace Labs.Games.RGC.Components
                     System.Random rnd = this.RGC.Rnd;
 
                     //we subtract RGC.LevelManager.LevelDifficulty as harder level-> greater Winkle groups
-                    float maxDistance = (float)rnd.NextDouble() * 0.025f * (1.0f - (float)this.RGC.LevelManager.LevelDifficulty);
+                    float maxDistance = (float)rnd.NextDouble() * 0.025f * (1.0f - this.RGC.LevelManager.LevelDifficulty);
 
                     //Modulate the near Position and put the Winkle in - we don't want the Winkles to fall "onto the rock" 
                     //we put them in a small maxDistance distance from startTarget

@@ -41,10 +41,10 @@ namespace Labs.Games.RGC.Helper
 
                 if (adjust_ge2)
                 {
-                    ge2.PositionXY += direction * ((float)amount / 2f) * scaleInc;
+                    ge2.PositionXY += direction * (amount / 2f) * scaleInc;
                 }
 
-                ge1.PositionXY -= direction * ((float)amount / 2f) * scaleInc;
+                ge1.PositionXY -= direction * (amount / 2f) * scaleInc;
             }
             return ret;
         }

@@ -17,11 +17,10 @@ namespace Labs.Games.RGC.Helper
             {
                 if (mesh.Name == modelMeshName)
                 {
-                    foreach (object o in mesh.Effects)
+                    // Throws InvalidCastException if the mesh uses an effect that is not a
+                    // BasicEffect.
+                    foreach (BasicEffect effect in mesh.Effects)
                     {
-                        // Throws InvalidCastException if the mesh uses an effect that is not a
-                        // BasicEffect.
-                        BasicEffect effect = (BasicEffect)o;
                         effect.Alpha = alpha;
                     }
                 }
@@ -34,9 +33,8 @@ namespace Labs.Games.RGC.Helper
             {
                 if (mesh.Name == modelMeshName)
                 {
-                    foreach (object o in mesh.Effects)
+                    foreach (BasicEffect effect in mesh.Effects)
                     {
-                        BasicEffect effect = (BasicEffect)o;
                         effect.EmissiveColor = emissive;
                     }
                 }
@@ -49,9 +47,8 @@ namespace Labs.Games.RGC.Helper
             {
                 if (mesh.Name == modelMeshName)
                 {
-                    foreach (object o in mesh.Effects)
+                    foreach (BasicEffect effect in mesh.Effects)
                     {
-                        BasicEffect effect = (BasicEffect)o;
                         effect.DiffuseColor = diffuse;
                     }
                 }

@@ -154,7 +154,7 @@ namespace Labs.Games.RGC.Helper
                     // The attenuated alphas are written into shared effects, so the originals are
                     // saved here and restored after drawing. Without that, repeated draws would
                     // compound the factor, for example 0.5 then 0.25.
-                    alphas[i++] = (float)beffectTmp.Alpha;
+                    alphas[i++] = beffectTmp.Alpha;
                 }
 
                 // This is where the mesh's position in world space is calculated.
@@ -172,7 +172,7 @@ namespace Labs.Games.RGC.Helper
                         beffect.DirectionalLight0.Direction = Vector3.Normalize(position);
                     beffect.DirectionalLight0.Enabled = true;
 
-                    beffect.Alpha = (float)(beffect.Alpha   * alphaAttenuation);
+                    beffect.Alpha = beffect.Alpha * alphaAttenuation;
 
                     if (beffect.Alpha != 1)
                     {
