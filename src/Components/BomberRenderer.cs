@@ -75,15 +75,7 @@ namespace Labs.Games.RGC.Components
 
                 // The gun sits on the bomber turned by pi around Z and offset (0, -3, 2). ResetGun
                 // may return null, and then the bomber flies unarmed.
-                NoxinGun ng = this.RGC.NoxinGunRenderer.ResetGun(Bomber, Matrix.CreateRotationZ((float)Math.PI) * Matrix.CreateTranslation(new Vector3(0, -3, 2)), false);
-                if (ng != null)
-                {
-                    Bomber.NoxinGun = ng;
-                }
-                else
-                {
-                    Bomber.NoxinGun = null;
-                }
+                Bomber.NoxinGun = this.RGC.NoxinGunRenderer.ResetGun(Bomber, Matrix.CreateRotationZ(MathHelper.Pi) * Matrix.CreateTranslation(new Vector3(0, -3, 2)), false);
             }
 
             return Bomber;

@@ -59,7 +59,6 @@ namespace Labs.Games.RGC.Components
             {
                 // Spins about its own Y axis at 6 radians per second.
                 Orientation.Y -= 6 * elapsedTime;
-                float s = (float)System.Math.Sin(steerageAngle + gameTime.TotalGameTime.TotalSeconds);
                 float xp = (float)System.Math.Sin(steerageAngle + gameTime.TotalGameTime.TotalSeconds * 1.0);
                 float zp = (float)System.Math.Cos(steerageAngle + gameTime.TotalGameTime.TotalSeconds * 0.8);
 

@@ -200,11 +200,9 @@ namespace Labs.Games.RGC.Components
 
                 foreach (Effect effect in mesh.Effects)
                 {
-                    Matrix currWorldMatrix = transforms[mesh.ParentBone.Index];
-
                     // The bone transform comes first, then the gun's planet-relative orientation,
                     // which places the mesh on the host entity.
-                    effect.Parameters["World"].SetValue(currWorldMatrix * parentPlanetMatrix);
+                    effect.Parameters["World"].SetValue(transforms[mesh.ParentBone.Index] * parentPlanetMatrix);
                     effect.Parameters["View"].SetValue(RGC.MatrixContainer.ViewMatrix);
                     effect.Parameters["Projection"].SetValue(RGC.MatrixContainer.ProjectionMatrix);
                     effect.Parameters["LightPosition"].SetValue(Vector3.Zero);

@@ -45,8 +45,7 @@ namespace Labs.Games.RGC.Components
             EnabledThrustSprites = new List<GameEntity>(SIZE);
             for (int i = 0; i < SIZE; i++)
             {
-                ThrustSprite ts = new ThrustSprite(game);
-                ThrustSprites.Add(ts);
+                ThrustSprites.Add(new ThrustSprite(game));
 
             }
 

@@ -193,9 +193,6 @@ namespace Labs.Games.RGC.Components
         #region Updates
         public override void Update(GameTime gameTime)
         {
-            #region Elapsed Time
-            double ElapsedTime = gameTime.ElapsedGameTime.TotalSeconds;
-            #endregion
             #region Update Every Rock
             VisibleRocks.Clear();
             foreach (RockPillar rock in EnabledRocks)

@@ -155,8 +155,6 @@ namespace Labs.Games.RGC.Components
 
         public override void Update(GameTime gameTime)
         {
-            float timeFraction = (float)gameTime.ElapsedGameTime.TotalSeconds;
-
             this.removals.Clear();
             this.VisibleSwarmers.Clear();
             foreach (Swarmer s in this.EnabledSwarmers)

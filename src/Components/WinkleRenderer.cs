@@ -290,8 +290,6 @@ namespace Labs.Games.RGC.Components
         /// <param name="gameTime"></param>
         public override void Update(GameTime gameTime)
         {
-
-            float elapsedTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
             // Winkles that die during the loop are collected first and removed afterwards, because
             // removing them from EnabledWinkles while the foreach runs would throw.
             removals.Clear();

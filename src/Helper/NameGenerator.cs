@@ -75,10 +75,8 @@ namespace Labs.Games.RGC.Helper
             // The result depends on the current culture, so the casing may differ between
             // machines. ToTitleCase leaves words that are all upper case, such as " IV", as they
             // are.
-            CultureInfo ci = CultureInfo.CurrentCulture;
-            TextInfo tInfo = ci.TextInfo;
             // For example, "alpha kiaro major" becomes "Alpha Kiaro Major".
-            return tInfo.ToTitleCase(name.ToString());
+            return CultureInfo.CurrentCulture.TextInfo.ToTitleCase(name.ToString());
 
         }
 
@@ -120,9 +118,7 @@ namespace Labs.Games.RGC.Helper
                 name.Append(" " + alpha[prng.GetRandomValue(seed++, alpha.Length)]);
 
 
-            CultureInfo ci = CultureInfo.CurrentCulture;
-            TextInfo tInfo = ci.TextInfo;
-            return tInfo.ToTitleCase(name.ToString());
+            return CultureInfo.CurrentCulture.TextInfo.ToTitleCase(name.ToString());
 
         }
 

@@ -34,14 +34,12 @@ namespace Labs.Games.RGC.Helper
         {
             // Truncates toward zero, so scale 10 gives 0..9, and 10 only when the hash is
             // 0xffffff.
-            int rval = (int)(GetRandomValue(index) * scale);
-            return rval;
+            return (int)(GetRandomValue(index) * scale);
         }
 
         public float GetRandomValueScaled(int index, float scale)
         {
-            float rval = GetRandomValue(index) * scale;
-            return rval;
+            return GetRandomValue(index) * scale;
         }
 
 
@@ -58,17 +56,14 @@ namespace Labs.Games.RGC.Helper
                 rval = ((rval * rval | index) ^ seed ^ (seed<<4) ^ ((-seed) <<4) ^ salt[i]) & 0xffffff;
             }
 
-            float fval = rval / 16777215f;
-
-            return fval;
+            return rval / 16777215f;
 
         }
 
 
         public int GetRandomValue(int index, int scale)
         {
-            float fval = GetRandomValueScaled(index, scale);
-            return (int)fval;
+            return (int)GetRandomValueScaled(index, scale);
         }
 
 

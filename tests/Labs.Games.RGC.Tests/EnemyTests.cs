@@ -103,7 +103,7 @@ namespace Labs.Games.RGC.Tests
             Bomber bomber = null;
             NoxinGun gun = null;
             bool fired = false;
-            RailGunCharlie game = Play(240, (r, f) =>
+            Play(240, (r, f) =>
             {
                 if (f == 1)
                 {
@@ -203,7 +203,7 @@ namespace Labs.Games.RGC.Tests
         {
             MotherShip mother = null;
             bool released = false;
-            RailGunCharlie game = Play(360, (r, f) =>
+            Play(360, (r, f) =>
             {
                 if (f == 1)
                     mother = r.MotherShipRenderer.SpawnMotherShip(new Vector2(0.5f, 0.5f));

@@ -153,8 +153,6 @@ namespace Labs.Games.RGC.Components.SpaceBodies
                 // The absolute bone transforms put each mesh into model space before the caller's
                 // world matrix applies.
                 Matrix[] modelTransforms = new Matrix[m.Bones.Count];
-                Viewport viewport = GraphicsDevice.Viewport;
-                float aspectRatio = viewport.Width / GraphicsDevice.Viewport.Height;
 
                 m.CopyAbsoluteBoneTransformsTo(modelTransforms);
                 

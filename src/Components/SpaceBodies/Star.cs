@@ -193,10 +193,6 @@ namespace Labs.Games.RGC.Components.SpaceBodies
             {
                 Matrix[] modelTransforms = new Matrix[m.Bones.Count];
 
-                var viewport = this.GraphicsDevice.Viewport;
-                // Integer division, and the result is unused.
-                var aspectRatio = viewport.Width / this.GraphicsDevice.Viewport.Height;
-
                 m.CopyAbsoluteBoneTransformsTo(modelTransforms);
 
                 foreach (ModelMesh mesh in m.Meshes)

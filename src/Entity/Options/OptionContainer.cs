@@ -188,11 +188,7 @@ namespace Labs.Games.RGC.Entity.Options
         /// </summary>
         public void SynchroniseReferences()
         {
-            Assembly asm = this.GetType().Assembly;
-            Type t = this.GetType();
-            PropertyInfo[] pInfo = t.GetProperties();
-
-            foreach (PropertyInfo pi in pInfo)
+            foreach (PropertyInfo pi in this.GetType().GetProperties())
             {
                 if (pi.CanWrite)
                 {
