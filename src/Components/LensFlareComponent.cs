@@ -175,7 +175,7 @@ namespace Labs.Games.RGC.Components
 
                 // 10000 visible pixels, the whole 100×100 quad, give full brightness. Half the
                 // quad hidden gives 0.5.
-                occlusionAlpha = Math.Min(occlusionQuery.PixelCount / 10000f, 1f);
+                occlusionAlpha = Math.Min(occlusionQuery.PixelCount / (querySize * querySize), 1f);
             }
 
             // Setup the render state for drawing the query...
@@ -185,7 +185,7 @@ namespace Labs.Games.RGC.Components
             rs.AlphaTestEnable = false;
             // The quad must be invisible and must not occlude later draws, so colour and depth
             // writes are off.
-            rs.ColorWriteChannels = 0;
+            rs.ColorWriteChannels = ColorWriteChannels.None;
 
             Viewport viewport = GraphicsDevice.Viewport;
             basicEffect.World = Matrix.CreateTranslation(lightPosition.X, lightPosition.Y, 0);

@@ -305,10 +305,10 @@ namespace Labs.Games.RGC.Components
             // round. For example, turning from 6.0 to 0.2 rad becomes -0.28 to 0.2, which is about
             // +0.48 rad rather than -5.8.
             if (angleToTarget < Orientation.Y && Orientation.Y - angleToTarget > MathHelper.Pi)
-                initialRotationAngle -= (float)(Math.PI * 2);
+                initialRotationAngle -= MathHelper.TwoPi;
 
             if (angleToTarget > Orientation.Y && angleToTarget - Orientation.Y > MathHelper.Pi)
-                initialRotationAngle += (float)(Math.PI * 2);
+                initialRotationAngle += MathHelper.TwoPi;
 
             // A smaller factor turns faster. Chasing the player uses 0.5, which is four times
             // quicker than the 2.0 used for the passive target.

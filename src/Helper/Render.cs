@@ -234,7 +234,7 @@ namespace Labs.Games.RGC.Helper
                     effect.Parameters["View"].SetValue(game.MatrixContainer.ViewMatrix);
                     effect.Parameters["Projection"].SetValue(game.MatrixContainer.ProjectionMatrix);
                     // The light sits at the world origin for every mesh.
-                    effect.Parameters["LightPosition"].SetValue(new Vector3(0, 0, 0));
+                    effect.Parameters["LightPosition"].SetValue(Vector3.Zero);
                 }
 
                 // Draw the mesh, using the effects set above.
