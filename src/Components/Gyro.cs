@@ -23,7 +23,7 @@ namespace Labs.Games.RGC.Components
         public Model WingModel { get; set; }
         private double startLife;
         private double life;
-        private double steerageAngle;
+        private double wavePhase;
         /// <summary>
         /// Assigning Life also overwrites startLife. That includes the decrements from hits below.
         /// </summary>
@@ -59,17 +59,17 @@ namespace Labs.Games.RGC.Components
             {
                 // Spins about its own Y axis at 6 radians per second.
                 Orientation.Y -= 6 * elapsedTime;
-                float xp = (float)System.Math.Sin(steerageAngle + gameTime.TotalGameTime.TotalSeconds * 1.0);
-                float zp = (float)System.Math.Cos(steerageAngle + gameTime.TotalGameTime.TotalSeconds * 0.8);
+                float waveY = (float)System.Math.Sin(wavePhase + gameTime.TotalGameTime.TotalSeconds * 1.0);
+                float waveX = (float)System.Math.Cos(wavePhase + gameTime.TotalGameTime.TotalSeconds * 0.8);
 
                 // Position is rebuilt from the player's position every frame, so the gyro never
                 // drifts away. The offset stays within ±0.025 on X and ±0.1 on Y.
-                this.PositionXY = this.RGC.PlayerRailGun.PositionXY + new Vector2(zp * 0.025f, xp * 0.1f);
+                this.PositionXY = this.RGC.PlayerRailGun.PositionXY + new Vector2(waveX * 0.025f, waveY * 0.1f);
                 // Zeroed so the base update adds no movement of its own on top of the computed
                 // position.
                 this.PositionXYAcceleration = Vector2.Zero;
-                // Altitude swings between 300 and 700 in step with xp.
-                this.Altitude = 500 + 200 * xp;
+                // Altitude swings between 300 and 700 in step with waveY.
+                this.Altitude = 500 + 200 * waveY;
                 // Order matters: translate, orient, then take the absolute position. Only after
                 // that is the bounding sphere rebuilt, so this frame's hit tests use the new
                 // position.
@@ -166,10 +166,10 @@ namespace Labs.Games.RGC.Components
             if (RGC.Rnd.Next(3) == 1)
             {
                 Vector3 pos = lb.Position;
-                float sd = this.BoundingSphere.Radius * 0.25f;
-                pos.X += ((float)RGC.Rnd.NextDouble() * (sd + sd) - sd);
-                pos.Y += ((float)RGC.Rnd.NextDouble() * (sd + sd) - sd);
-                pos.Z += ((float)RGC.Rnd.NextDouble() * (sd + sd) - sd);
+                float jitter = this.BoundingSphere.Radius * 0.25f;
+                pos.X += ((float)RGC.Rnd.NextDouble() * (jitter + jitter) - jitter);
+                pos.Y += ((float)RGC.Rnd.NextDouble() * (jitter + jitter) - jitter);
+                pos.Z += ((float)RGC.Rnd.NextDouble() * (jitter + jitter) - jitter);
                 RGC.Rnd.NextDouble();
 
                 RGC.ExplosionRenderer.SpawnCloudExplosionbyIndexAndScale(pos, RGC.Planet.SkyColourVivid, 0.5, 40.0f, 8, 50.0f);
@@ -178,17 +178,17 @@ namespace Labs.Games.RGC.Components
         }
 
         /// <summary>
-        /// lb only supplies the spark origin, and can be the gyro itself. It spawns 24 to 47
+        /// source only supplies the spark origin, and can be the gyro itself. It spawns 24 to 47
         /// sparks, each disk burst has a 1-in-4 chance, and cloud colours are tinted by the
         /// planet's sky colour.
         /// </summary>
-        void Kaboom(GameEntity lb)
+        void Kaboom(GameEntity source)
         {
             Vector3 pos = AbsolutePosition - AssociatedPlanetoid.Position;
             int i;
             for(i = 24 + RGC.Rnd.Next(24); i > 0; i--)
             {
-                RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(lb.AbsolutePosition - RGC.Planet.Position, 10.0f);
+                RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(source.AbsolutePosition - RGC.Planet.Position, 10.0f);
             }
             float greyLevel = 0.2f + (float)RGC.Rnd.NextDouble() * 0.5f;
             if (RGC.Rnd.Next(4) == 1)
@@ -218,7 +218,7 @@ namespace Labs.Games.RGC.Components
 
             AssociatedPlanetoid = planet;
             Scale = Vector3.One * 50.0f;
-            steerageAngle = RGC.Rnd.NextDouble() * MathHelper.TwoPi;
+            wavePhase = RGC.Rnd.NextDouble() * MathHelper.TwoPi;
             Life =  (int)(8.0f * RGC.LevelManager.LevelDifficulty);
            
             BoundingSphereRadius = 350.0f;

@@ -34,8 +34,8 @@ namespace Labs.Games.RGC.Components
 
         public Types Type { get; set; }
 
-        private double fireDelay;
-        private double steerageAngle;
+        private double nextFireTime;
+        private double wavePhase;
 
         public Swarmer(RailGunCharlie rgc, Types type)
             : base(rgc)
@@ -77,15 +77,15 @@ namespace Labs.Games.RGC.Components
                 Vector2 acceleration = Vector2.Transform(new Vector2(speed, 0), Matrix.CreateRotationZ(Orientation.Y));
                 PositionXYAcceleration = acceleration * new Vector2(1, -4) * timeFraction;
 
-                float dist = (float)Math.Sin(steerageAngle + gameTime.TotalGameTime.TotalSeconds);
+                float wave = (float)Math.Sin(wavePhase + gameTime.TotalGameTime.TotalSeconds);
 
-                float d = 300f;
+                float baseAltitude = 300f;
                 if (target.Altitude > 300f)
                 {
-                    d = target.Altitude;
+                    baseAltitude = target.Altitude;
                 }
 
-                Altitude = d + (200f * dist);
+                Altitude = baseAltitude + (200f * wave);
 
                 MovePositionXY(timeFraction);
 
@@ -98,9 +98,9 @@ namespace Labs.Games.RGC.Components
                 this.BoundingSphere = new BoundingSphere(AbsolutePosition, 200f);
 
                 ReverseXYAcceleration = false;
-                if (fireDelay < gameTime.TotalGameTime.TotalSeconds)
+                if (nextFireTime < gameTime.TotalGameTime.TotalSeconds)
                 {
-                    fireDelay = gameTime.TotalGameTime.TotalSeconds + RGC.Rnd.NextDouble() + (4d * (1f - RGC.LevelManager.LevelDifficulty));
+                    nextFireTime = gameTime.TotalGameTime.TotalSeconds + RGC.Rnd.NextDouble() + (4d * (1f - RGC.LevelManager.LevelDifficulty));
                     if ((DistanceToPlayer < (RGC.VisualDistance * 0.6f)) && (RGC.Rnd.Next(100) < (80f * RGC.LevelManager.LevelDifficulty)))
                     {
                         RGC.NoxinLaserBoltRenderer.SpawnLaserBolt(AbsolutePosition - AssociatedPlanetoid.Position, (RGC.PlayerRailGun.AbsolutePosition - AssociatedPlanetoid.Position) * 0.995f);
@@ -186,7 +186,7 @@ namespace Labs.Games.RGC.Components
             base.UpdateGameEntity(gameTime);
         }
 
-        private void Kaboom(Entity.GameEntity lb)
+        private void Kaboom(Entity.GameEntity source)
         {
             RGC.ScoreManager.AddDifficultyAdjustedScore(this.Score);
             if (RGC.Rnd.Next(5) == 2)
@@ -195,23 +195,23 @@ namespace Labs.Games.RGC.Components
             }
 
             // The effect position is relative to the planet centre, for a bolt or the swarmer itself.
-            Vector3 effectLocation = lb.AbsolutePosition - RGC.Planet.Position;
+            Vector3 effectLocation = source.AbsolutePosition - RGC.Planet.Position;
             int count = 8 + RGC.Rnd.Next(8);
             for (int i = 0; i < count; i++)
             {
                 RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(effectLocation, 10f);
             }
-            float red = 0.2f + ((float)RGC.Rnd.NextDouble() * 0.5f);
+            float greyLevel = 0.2f + ((float)RGC.Rnd.NextDouble() * 0.5f);
 
             if (RGC.Rnd.Next(8) == 1)
             {
                 RGC.ExplosionRenderer.SpawnDiskExplosion(effectLocation, 10f);
             }
 
-            RGC.ExplosionRenderer.SpawnCloudExplosion(effectLocation, new Vector4(red, red, red, 1)*RGC.Planet.SkyColourVivid, 3.0, 16);
-            RGC.ExplosionRenderer.SpawnCloudExplosion(effectLocation, new Vector4(red * 0.4f, red * 0.4f, red * 0.4f, 1) * RGC.Planet.SkyColourVivid, 3.0, 14);
+            RGC.ExplosionRenderer.SpawnCloudExplosion(effectLocation, new Vector4(greyLevel, greyLevel, greyLevel, 1)*RGC.Planet.SkyColourVivid, 3.0, 16);
+            RGC.ExplosionRenderer.SpawnCloudExplosion(effectLocation, new Vector4(greyLevel * 0.4f, greyLevel * 0.4f, greyLevel * 0.4f, 1) * RGC.Planet.SkyColourVivid, 3.0, 14);
 
-            RGC.ExplosionRenderer.SpawnCloudExplosionbyIndex(effectLocation, new Vector4(1, 1, red, 1) * RGC.Planet.SkyColourVivid, 1.0, 8f, 8);
+            RGC.ExplosionRenderer.SpawnCloudExplosionbyIndex(effectLocation, new Vector4(1, 1, greyLevel, 1) * RGC.Planet.SkyColourVivid, 1.0, 8f, 8);
         }
 
         private void AdjustFlyingDirection(GameEntity target, float timeFraction)
@@ -275,7 +275,7 @@ namespace Labs.Games.RGC.Components
             Orientation = Vector3.Zero;
             AssociatedPlanetoid = planet;
             Scale = Vector3.One * 10f;
-            steerageAngle = RGC.Rnd.NextDouble() * MathHelper.TwoPi;
+            wavePhase = RGC.Rnd.NextDouble() * MathHelper.TwoPi;
             PassiveTarget = passiveTarget;
             // Life starts at zero, as for a new swarmer: the first bolt takes it below zero.
             Life = 0;

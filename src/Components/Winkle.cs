@@ -40,7 +40,7 @@ namespace Labs.Games.RGC.Components
         private float speed = 0;
         float lastTargetLength = 0;
         double fireDelay = 0.0f;
-        double steerageAngle = 0;
+        double wavePhase = 0;
 
         /// <summary>
         /// Gets or sets life left
@@ -85,14 +85,14 @@ namespace Labs.Games.RGC.Components
 
 
             //we update the ox and oy positions
-            Vector2 lva = Vector2.Transform(new Vector2(speed, 0),
+            Vector2 velocity = Vector2.Transform(new Vector2(speed, 0),
                 Matrix.CreateRotationZ(Orientation.Y));
 
 
             // The Y axis is scaled by -4, so movement along Y is flipped in sign and four times
             // faster than along X.
-            PositionXYAcceleration = lva * new Vector2(1.0f, -4.0f) * elapsedTime;
-            float sinBaby = (float)Math.Sin(steerageAngle + gameTime.TotalGameTime.TotalSeconds * 10);
+            PositionXYAcceleration = velocity * new Vector2(1.0f, -4.0f) * elapsedTime;
+            float wave = (float)Math.Sin(wavePhase + gameTime.TotalGameTime.TotalSeconds * 10);
 
             //we put acceleration onto the altitude
             Altitude += AltitudeAccel;
@@ -109,7 +109,7 @@ namespace Labs.Games.RGC.Components
             }
 
             //we change the scale just for a funky snake-like movement
-            Scale = Vector3.One * (0.5f + sinBaby * 0.05f);
+            Scale = Vector3.One * (0.5f + wave * 0.05f);
 
 
             // last, if we are very near the ground, we put a slight boost
@@ -146,12 +146,12 @@ namespace Labs.Games.RGC.Components
                 }
             }
             //check for collisions with other Winkles so they don't stack upon each other
-            foreach (GameEntity baddy in this.RGC.WinkleRenderer.EnabledWinkles)
+            foreach (GameEntity winkle in this.RGC.WinkleRenderer.EnabledWinkles)
             {
                 // Hitting another Winkle stops the drift, so Winkles do not pile onto one another.
-                if (baddy != this && baddy.Enabled)
+                if (winkle != this && winkle.Enabled)
                 {
-                    if (GameEntityStandard.ImperviousAdjustment(this, baddy))
+                    if (GameEntityStandard.ImperviousAdjustment(this, winkle))
                     {
                         PositionXYAcceleration = Vector2.Zero;
                         
@@ -161,11 +161,11 @@ namespace Labs.Games.RGC.Components
             }
 
             //and then we check for collision onto enemy type Beetles
-            foreach (GameEntity bg in this.RGC.BeetleRenderer.Beetles)
+            foreach (GameEntity beetle in this.RGC.BeetleRenderer.Beetles)
             {
-                if (bg != this && bg.Enabled)
+                if (beetle != this && beetle.Enabled)
                 {
-                    if (GameEntityStandard.ImperviousAdjustment(this, bg, false))
+                    if (GameEntityStandard.ImperviousAdjustment(this, beetle, false))
                     {
                         this.ReverseXYAcceleration = true;
                     }
@@ -173,11 +173,11 @@ namespace Labs.Games.RGC.Components
             }
 
             //we check for collisions onto Bombers
-            foreach (GameEntity bg in this.RGC.BomberRenderer.EnabledGameEntities)
+            foreach (GameEntity bomber in this.RGC.BomberRenderer.EnabledGameEntities)
             {
-                if (bg != this && bg.Enabled)
+                if (bomber != this && bomber.Enabled)
                 {
-                    if (GameEntityStandard.ImperviousAdjustment(this,bg,false))
+                    if (GameEntityStandard.ImperviousAdjustment(this,bomber,false))
                     {
                         this.ReverseXYAcceleration = true;
                     }
@@ -199,9 +199,9 @@ namespace Labs.Games.RGC.Components
             //check for smart bomb explosions
             if (this.RGC.SmartBombRenderer.StuffToDraw)
             {
-                foreach (PlasmaSphereEntity ple in this.RGC.SmartBombRenderer.PlasmaSpheres)
+                foreach (PlasmaSphereEntity plasmaSphere in this.RGC.SmartBombRenderer.PlasmaSpheres)
                 {
-                    if (ple.BoundingSphere.Contains(AbsolutePosition) == ContainmentType.Contains)
+                    if (plasmaSphere.BoundingSphere.Contains(AbsolutePosition) == ContainmentType.Contains)
                     {
                         Life -= 50;
                     }
@@ -222,8 +222,8 @@ namespace Labs.Games.RGC.Components
         /// <summary>
         /// A simple explosion to account for the Winkle's demise
         /// </summary>
-        /// <param name="lb"></param>
-        private void Kaboom(GameEntity lb)
+        /// <param name="source"></param>
+        private void Kaboom(GameEntity source)
         {
            
             this.RGC.ScoreManager.AddDifficultyAdjustedScore(this.Score);
@@ -234,19 +234,19 @@ namespace Labs.Games.RGC.Components
             }
 
             //just some white/blueish ash flying when shooting the Winkle
-            int outer = 8 + this.RGC.Rnd.Next(8);
+            int ashCount = 8 + this.RGC.Rnd.Next(8);
             // The effect position is relative to the planet centre.
-            Vector3 effectLocation = lb.AbsolutePosition - this.RGC.Planet.Position;
-            for (int i = 0; i < outer; ++i)
+            Vector3 effectLocation = source.AbsolutePosition - this.RGC.Planet.Position;
+            for (int i = 0; i < ashCount; ++i)
             {
                 this.RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(effectLocation, 10f);
             }
 
             //add a little expanding translucent smoke and an orange background tint glow
-            float foo = 0.2f + (float)this.RGC.Rnd.NextDouble() * 0.5f;
-            this.RGC.ExplosionRenderer.SpawnCloudExplosion(effectLocation, new Vector4(foo, foo, foo, 1f) * this.RGC.Planet.SkyColourVivid, 3.0, 16);
-            this.RGC.ExplosionRenderer.SpawnCloudExplosion(effectLocation, new Vector4(foo * 0.4f, foo * 0.4f, foo * 0.4f, 1f) * this.RGC.Planet.SkyColourVivid, 3.0, 14);
-            this.RGC.ExplosionRenderer.SpawnCloudExplosionbyIndex(effectLocation, new Vector4(1f, 1f, foo, 1f) * this.RGC.Planet.SkyColourVivid, 1.0, 8, 8);
+            float greyLevel = 0.2f + (float)this.RGC.Rnd.NextDouble() * 0.5f;
+            this.RGC.ExplosionRenderer.SpawnCloudExplosion(effectLocation, new Vector4(greyLevel, greyLevel, greyLevel, 1f) * this.RGC.Planet.SkyColourVivid, 3.0, 16);
+            this.RGC.ExplosionRenderer.SpawnCloudExplosion(effectLocation, new Vector4(greyLevel * 0.4f, greyLevel * 0.4f, greyLevel * 0.4f, 1f) * this.RGC.Planet.SkyColourVivid, 3.0, 14);
+            this.RGC.ExplosionRenderer.SpawnCloudExplosionbyIndex(effectLocation, new Vector4(1f, 1f, greyLevel, 1f) * this.RGC.Planet.SkyColourVivid, 1.0, 8, 8);
 
         }
 
@@ -330,7 +330,7 @@ namespace Labs.Games.RGC.Components
             // This scale lasts only until the first update, which replaces it with a value of
             // about 0.5.
             this.Scale = Vector3.One * 10;
-            steerageAngle = this.RGC.Rnd.NextDouble() * MathHelper.TwoPi;
+            wavePhase = this.RGC.Rnd.NextDouble() * MathHelper.TwoPi;
             this.PassiveTarget = passiveTarget;
             Score = 150;
             // With one point of life, any single laser bolt kills the Winkle. A smart bomb removes
