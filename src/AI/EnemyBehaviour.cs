@@ -224,7 +224,7 @@ namespace Labs.Games.RGC.AI
             int sparks = (int)((16 + rgc.Rnd.Next(16)) * size);
             for (int i = 0; i < sparks; i++)
             {
-                rgc.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(pos, 10.0f);
+                rgc.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttenuateAcceleration(pos, 10.0f);
             }
 
             float grey = 0.2f + (float)rgc.Rnd.NextDouble() * 0.5f;

@@ -188,7 +188,7 @@ namespace Labs.Games.RGC.Components
             int i;
             for(i = 24 + RGC.Rnd.Next(24); i > 0; i--)
             {
-                RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(source.AbsolutePosition - RGC.Planet.Position, 10.0f);
+                RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttenuateAcceleration(source.AbsolutePosition - RGC.Planet.Position, 10.0f);
             }
             float greyLevel = 0.2f + (float)RGC.Rnd.NextDouble() * 0.5f;
             if (RGC.Rnd.Next(4) == 1)

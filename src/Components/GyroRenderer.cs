@@ -86,11 +86,11 @@ namespace Labs.Games.RGC.Components
         Gyro FindFreeGyro()
         {
             Gyro gyro = null;
-            foreach (Gyro gun in Gyros)
+            foreach (Gyro candidate in Gyros)
             {
-                if (gun.Enabled == false)
+                if (candidate.Enabled == false)
                 {
-                    gyro = gun;
+                    gyro = candidate;
                     break;
                 }
             }

@@ -74,7 +74,7 @@ namespace Labs.Games.RGC.Components
         /// <summary>
         /// Resets the Landers.
         /// </summary>
-        public void Resetlanders()
+        public void ResetLanders()
         {
             // Frees every lander for reuse. Setting Life to 0 also keeps the component's Enabled
             // and Visible handlers from turning them back on.

@@ -127,14 +127,14 @@ namespace Labs.Games.RGC.Components
             
             // Without translation the projected sun stays at a fixed direction, as if infinitely
             // far away.
-            Matrix worldViewProjection = View;
+            Matrix infiniteView = View;
 
             // Remove the world translation, to keep the glow in the same direction.
-            worldViewProjection.Translation = Vector3.Zero;
+            infiniteView.Translation = Vector3.Zero;
 
             Viewport vp = GraphicsDevice.Viewport;
         
-            Vector3 lightProj = vp.Project(-LightDirection, Projection, worldViewProjection, Matrix.Identity);
+            Vector3 lightProj = vp.Project(-LightDirection, Projection, infiniteView, Matrix.Identity);
 
             // Hide the sun when it's behind the planet....
             if (lightProj.Z < 0 || lightProj.Z > 1)

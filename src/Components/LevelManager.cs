@@ -109,7 +109,7 @@ namespace Labs.Games.RGC.Components
 
             RGC.PodRenderer.ResetPods(LevelData.Pods);
 
-            RGC.LanderRenderer.Resetlanders();
+            RGC.LanderRenderer.ResetLanders();
             landersSpawned = 0;
             RGC.MotherShipRenderer.Reset();
             for (int i = 0; i < LevelData.MotherShips; i++)

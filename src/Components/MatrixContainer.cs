@@ -71,12 +71,12 @@ namespace Labs.Games.RGC.Components
         /// Method for initialising and creating a matrix container
         /// </summary>
         /// <param name="game">This game</param>
-        /// <param name="cmp">The camera processor</param>
-        public MatrixContainer(RailGunCharlie game, CameraProcessor cmp)
+        /// <param name="cameraProcessor">The camera processor</param>
+        public MatrixContainer(RailGunCharlie game, CameraProcessor cameraProcessor)
             : base(game)
         {
             this.RGC = game;
-            this.CameraProcessor = cmp;
+            this.CameraProcessor = cameraProcessor;
 
             //initialise the FOV
             this.FieldOfViewAngle = 45.0f;

@@ -23,7 +23,7 @@ namespace Labs.Games.RGC.Components
         #region Properties
 
         public Planetoid AssociatedPlanetoid { get; set; }
-        public InstancedModel ThrustSprite { get; set; }
+        public InstancedModel ThrustSpriteModel { get; set; }
         public RailGunCharlie RGC { get; set; }
 
         public List<GameEntity> ThrustSprites { get; set; }
@@ -73,7 +73,7 @@ namespace Labs.Games.RGC.Components
         /// </summary>
         public void SetUpGameComponents()
         {
-            this.ThrustSprite = Game.Content.Load<InstancedModel>("FBX/Noxin/thruster/thrustsprite");
+            this.ThrustSpriteModel = Game.Content.Load<InstancedModel>("FBX/Noxin/thruster/thrustsprite");
         }
 
         #endregion
@@ -139,7 +139,7 @@ namespace Labs.Games.RGC.Components
                     instanceTransforms[i++] = t.OrientationToPlanet;
                 }
 
-                ThrustSprite.DrawInstances(instanceTransforms, RGC.MatrixContainer.ViewMatrix, RGC.MatrixContainer.ProjectionMatrix);
+                ThrustSpriteModel.DrawInstances(instanceTransforms, RGC.MatrixContainer.ViewMatrix, RGC.MatrixContainer.ProjectionMatrix);
 
             }
 
@@ -157,14 +157,14 @@ namespace Labs.Games.RGC.Components
         public void SpawnThrustSprite(Vector3 startPosition)
         {
             // Pool slots are scanned in order and the first disabled sprite is reused.
-            foreach (ThrustSprite gd in ThrustSprites)
+            foreach (ThrustSprite sprite in ThrustSprites)
             {
-                if (gd.Enabled == false)
+                if (sprite.Enabled == false)
                 {
 
                     // Each spawn gets a random value in [0, 2) and a random value in [0.25, 2.25);
                     // for example, a draw of 0.5 gives 0.25 + 1.0 = 1.25.
-                    gd.Spawn(startPosition, RGC.Rnd.NextDouble() * 2, AssociatedPlanetoid, 0.25f + ((float)RGC.Rnd.NextDouble() * 2.0f));
+                    sprite.Spawn(startPosition, RGC.Rnd.NextDouble() * 2, AssociatedPlanetoid, 0.25f + ((float)RGC.Rnd.NextDouble() * 2.0f));
 
                     break;
                 }
@@ -175,17 +175,17 @@ namespace Labs.Games.RGC.Components
         /// spawn a thruster sprite with attenuated acceleration
         /// </summary>
         /// <param name="startPosition"></param>
-        public void SpawnThrustSpriteAttentuateAcceleration(Vector3 startPosition, float attenuation)
+        public void SpawnThrustSpriteAttenuateAcceleration(Vector3 startPosition, float attenuation)
         {
-            foreach (ThrustSprite gd in ThrustSprites)
+            foreach (ThrustSprite sprite in ThrustSprites)
             {
-                if (gd.Enabled == false)
+                if (sprite.Enabled == false)
                 {
 
-                    gd.Spawn(startPosition, RGC.Rnd.NextDouble() * 2,  AssociatedPlanetoid, 0.25f + ((float)RGC.Rnd.NextDouble() * 2.0f));
+                    sprite.Spawn(startPosition, RGC.Rnd.NextDouble() * 2,  AssociatedPlanetoid, 0.25f + ((float)RGC.Rnd.NextDouble() * 2.0f));
                     // This is applied after Spawn has set the acceleration, so it scales the
                     // spawned value. For example, an attenuation of 0.5 halves it.
-                    gd.Acceleration *= attenuation;
+                    sprite.Acceleration *= attenuation;
 
                     break;
                 }

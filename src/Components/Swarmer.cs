@@ -199,7 +199,7 @@ namespace Labs.Games.RGC.Components
             int count = 8 + RGC.Rnd.Next(8);
             for (int i = 0; i < count; i++)
             {
-                RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(effectLocation, 10f);
+                RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttenuateAcceleration(effectLocation, 10f);
             }
             float greyLevel = 0.2f + ((float)RGC.Rnd.NextDouble() * 0.5f);
 

@@ -101,14 +101,14 @@ namespace Labs.Games.RGC.Components
 
         }
 
-        public void ResetSwarmerGroup(Entity.GameEntity passiveTarget, int scount)
+        public void ResetSwarmerGroup(Entity.GameEntity passiveTarget, int groupSize)
         {
-            ResetSwarmerGroup(passiveTarget, scount, passiveTarget);
+            ResetSwarmerGroup(passiveTarget, groupSize, passiveTarget);
         }
 
-        public void ResetSwarmerGroup(Entity.GameEntity startTarget, int scount, Entity.GameEntity passiveTarget)
+        public void ResetSwarmerGroup(Entity.GameEntity startTarget, int groupSize, Entity.GameEntity passiveTarget)
         {
-            for (int i = 0; i < scount; i++)
+            for (int i = 0; i < groupSize; i++)
             {
                 Swarmer swarm = FindFreeSwarmer();
                 if (swarm != null)
@@ -198,15 +198,15 @@ namespace Labs.Games.RGC.Components
                 rs.AlphaBlendEnable = false;
                 rs.AlphaTestEnable = false;
 
-                Vector3 v = AssociatedPlanetoid.Position;
-                if (v != Vector3.Zero)
+                Vector3 lightDirection = AssociatedPlanetoid.Position;
+                if (lightDirection != Vector3.Zero)
                 {
-                    v.Normalize();
+                    lightDirection.Normalize();
                 }
 
                 foreach (InstancedModelPart part in SwarmerModel.ModelParts)
                 {
-                    part.Effect.Parameters["LightDirection"].SetValue(v);
+                    part.Effect.Parameters["LightDirection"].SetValue(lightDirection);
                 }
 
                 Array.Resize(ref instanceTransforms, VisibleSwarmers.Count);

@@ -239,7 +239,7 @@ namespace Labs.Games.RGC.Components
             Vector3 effectLocation = source.AbsolutePosition - this.RGC.Planet.Position;
             for (int i = 0; i < ashCount; ++i)
             {
-                this.RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttentuateAcceleration(effectLocation, 10f);
+                this.RGC.NoxinThrustSpriteRenderer.SpawnThrustSpriteAttenuateAcceleration(effectLocation, 10f);
             }
 
             //add a little expanding translucent smoke and an orange background tint glow

@@ -124,10 +124,10 @@ namespace Labs.Games.RGC.Components
             // Clearing EnabledWinkles and disabling every pooled Winkle go together. Otherwise
             // Update would keep iterating Winkles that are stale.
             EnabledWinkles.Clear();
-            foreach (Winkle baddy in this.Winkles)
+            foreach (Winkle winkle in this.Winkles)
             {
-                baddy.Enabled = false;
-                baddy.Visible = false;
+                winkle.Enabled = false;
+                winkle.Visible = false;
             }
         }
 
@@ -139,10 +139,10 @@ namespace Labs.Games.RGC.Components
         public void ResetWinkles(int seed)
         {
             this.Seed = seed;
-            foreach (Winkle baddy in this.Winkles)
+            foreach (Winkle winkle in this.Winkles)
             {
-                baddy.Enabled = false;
-                baddy.Visible = false;
+                winkle.Enabled = false;
+                winkle.Visible = false;
             }
             EnabledWinkles.Clear();
 
@@ -152,37 +152,37 @@ namespace Labs.Games.RGC.Components
 
             {
                 // we add a random number of groups of Winkle from 2 to 3 more difficulty->more groups
-                int donkeyCount = (2 + rnd.Next((int)(this.RGC.LevelManager.LevelDifficulty * 3.0f)));
+                int groupCount = (2 + rnd.Next((int)(this.RGC.LevelManager.LevelDifficulty * 3.0f)));
 
                 // With LevelDifficulty at 1.0 this gives 2 to 4 groups, and each group has 4 to 7
                 // Winkles. If difficulty * 3 truncates to 0, Next(0) returns 0 and the minimum is
                 // used.
-                for (int donkey = 0; donkey < donkeyCount; donkey++)
+                for (int group = 0; group < groupCount; group++)
                 {
                     //on each group we have at least 4 Winkles, more difficulty->more Winkles
-                    int donkeySubCount = (4 + rnd.Next((int)(this.RGC.LevelManager.LevelDifficulty * 4f)));
+                    int groupSize = (4 + rnd.Next((int)(this.RGC.LevelManager.LevelDifficulty * 4f)));
 
                     //we spawn a new Winkle group starting from a randomly chosen rock
                     //the rock is GameEntity, but D'oh, the process will work fine.
-                    GameEntity choosenRock = this.RGC.RockPillarRenderer.Rocks[rnd.Next(this.RGC.RockPillarRenderer.Rocks.Count)];
+                    GameEntity chosenRock = this.RGC.RockPillarRenderer.Rocks[rnd.Next(this.RGC.RockPillarRenderer.Rocks.Count)];
 
                     // Each group spawns beside a rock and also uses that rock as its passive
                     // target, so it gathers around it.
-                    ResetWinkleGroup(choosenRock, donkeySubCount);
+                    ResetWinkleGroup(chosenRock, groupSize);
 
                 }
 
                 //utilize the lighting of the planetoid for coloration
-                Vector3 _accentVector = new Vector3(AssociatedPlanetoid.SkyColour.X, AssociatedPlanetoid.SkyColour.Y, AssociatedPlanetoid.SkyColour.Z);
+                Vector3 skyColour = new Vector3(AssociatedPlanetoid.SkyColour.X, AssociatedPlanetoid.SkyColour.Y, AssociatedPlanetoid.SkyColour.Z);
 
                 //  the planet's sky color may be too dim if it is being viewed when not in sunlight
-                if (_accentVector.Length() < 0.5f)
-                    _accentVector = Vector3.One / 4;
+                if (skyColour.Length() < 0.5f)
+                    skyColour = Vector3.One / 4;
 
                 // The diffuse light is set on the shared model parts, so it affects every Winkle
                 // instance together.
-                foreach(InstancedModelPart mpa in WinkleModel.ModelParts)
-                mpa.Effect.Parameters["DiffuseLight"].SetValue(_accentVector);
+                foreach(InstancedModelPart modelPart in WinkleModel.ModelParts)
+                modelPart.Effect.Parameters["DiffuseLight"].SetValue(skyColour);
 
             }
         }
@@ -191,21 +191,21 @@ namespace Labs.Games.RGC.Components
         /// Generate a group of Winkles, each Winkle of the group will head in the direction of the passiveTarget
         /// </summary>
         /// <param name="passiveTarget">The GameEntity to where the group should head</param>
-        /// <param name="scount">How big the group will get</param>
-        public void ResetWinkleGroup(GameEntity passiveTarget, int scount)
+        /// <param name="groupSize">How big the group will get</param>
+        public void ResetWinkleGroup(GameEntity passiveTarget, int groupSize)
         {
-            ResetWinkleGroup(passiveTarget, scount, passiveTarget);
+            ResetWinkleGroup(passiveTarget, groupSize, passiveTarget);
         }
 
         /// <summary>
         /// Generate a group of Winkles, the Winkle of the group will follow a start target
         /// </summary>
         /// <param name="startTarget">The GameEntity near where the Winkles will spawn</param>
-        /// <param name="scount">How big the group will get</param>
+        /// <param name="groupSize">How big the group will get</param>
         /// <param name="passiveTarget">The GameEntity where the Winkles will head towards after spawning</param>
-        public void ResetWinkleGroup(GameEntity startTarget, int scount, GameEntity passiveTarget)
+        public void ResetWinkleGroup(GameEntity startTarget, int groupSize, GameEntity passiveTarget)
         {
-            for (int i = 0; i < scount; i++)
+            for (int i = 0; i < groupSize; i++)
             {
                 // When the pool is used up this returns null, and the rest of the group is skipped
                 // without any error.
@@ -250,16 +250,16 @@ namespace Labs.Games.RGC.Components
         {
             // This is a linear scan that returns the first disabled Winkle, or null when all 32
             // are in use.
-            Winkle foundSpyder = null;
+            Winkle freeWinkle = null;
             foreach (Winkle w in Winkles)
             {
                 if (!w.Enabled)
                 {
-                    foundSpyder = w;
+                    freeWinkle = w;
                     break;
                 }
             }
-            return foundSpyder;
+            return freeWinkle;
         }
 
 
@@ -351,9 +351,9 @@ namespace Labs.Games.RGC.Components
                 Array.Resize<Matrix>(ref this.instanceTransforms, VisibleWinkles.Count);
 
                 int index = 0;
-                foreach (Winkle g in VisibleWinkles)
+                foreach (Winkle winkle in VisibleWinkles)
                 {
-                    this.instanceTransforms[index++] = g.OrientationToPlanet;
+                    this.instanceTransforms[index++] = winkle.OrientationToPlanet;
                 }
 
                 if (index > 0)

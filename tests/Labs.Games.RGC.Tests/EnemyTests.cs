@@ -229,7 +229,7 @@ namespace Labs.Games.RGC.Tests
                 r.GyroRenderer.ResetGyros();
                 r.NoxinSwarmerRenderer.Reset();
                 r.BeetleRenderer.Reset();
-                r.LanderRenderer.Resetlanders();
+                r.LanderRenderer.ResetLanders();
                 if (r.NoxinLaserBoltRenderer.LaserBolts.Exists(b => b.Enabled) && livesBefore == 0)
                     r.NoxinLaserBoltRenderer.LaserBolts.ForEach(b => b.Enabled = false);
                 // The shield of the level's start is down after a second.
