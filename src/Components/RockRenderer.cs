@@ -100,37 +100,37 @@ namespace Labs.Games.RGC.Components
             // Every rnd call below shapes the layout. Adding, removing or reordering a call
             // changes the scene every seed produces.
             rnd = new Random(Seed);
-            int skew = -1;
+            int rocksLeftOnPillar = -1;
             // This needs at least one pillar in the pool. Clusters follow whichever pillars are
             // enabled at call time, so the pillars for this seed should be reset first.
-            GameEntity skewEnt = RGC.RockPillarRenderer.Rocks[rnd.Next(RGC.RockPillarRenderer.Rocks.Count)];
+            GameEntity clusterPillar = RGC.RockPillarRenderer.Rocks[rnd.Next(RGC.RockPillarRenderer.Rocks.Count)];
             // 64 plus 0..63 enables between 64 and 127 of the 128 rocks; the rest stay disabled.
-            int pillarCount = (Rocks.Count >> 1) + rnd.Next(Rocks.Count >> 1);
+            int rockCount = (Rocks.Count >> 1) + rnd.Next(Rocks.Count >> 1);
             foreach (Rock rock in Rocks)
             {
-                if (skew <= 0)
+                if (rocksLeftOnPillar <= 0)
                 {
-                    skewEnt = RGC.RockPillarRenderer.Rocks[rnd.Next(RGC.RockPillarRenderer.Rocks.Count)];
+                    clusterPillar = RGC.RockPillarRenderer.Rocks[rnd.Next(RGC.RockPillarRenderer.Rocks.Count)];
                     // Next(3) gives 0..2. A 2 keeps the same pillar for two rocks, while 0 or 1
                     // gives one rock.
-                    skew = rnd.Next(3);
+                    rocksLeftOnPillar = rnd.Next(3);
                 }
-                skew--;
+                rocksLeftOnPillar--;
                 rock.Visible = true;
                 rock.Enabled = true;
                 rock.Initialise(rnd.Next(1000000), AssociatedPlanetoid);
                 // A rock next to a disabled pillar keeps the position from its own seed.
-                if (skewEnt.Enabled)
+                if (clusterPillar.Enabled)
                 {
-                    rock.PositionXY = skewEnt.PositionXY;
+                    rock.PositionXY = clusterPillar.PositionXY;
                     // Each axis offset is the difference of two values in [0, 0.01), so it stays
                     // within ±0.01.
                     rock.PositionXY += new Vector2((float)(rnd.NextDouble() / 100.0) - (float)(rnd.NextDouble() / 100.0), (float)(rnd.NextDouble() / 100.0) - (float)(rnd.NextDouble() / 100.0));
                     rock.TranslatePositionXY();
                 }
                 EnabledRocks.Add(rock);
-                pillarCount--;
-                if (pillarCount < 1)
+                rockCount--;
+                if (rockCount < 1)
                 {
                     break;
                 }

@@ -11,7 +11,7 @@ namespace Labs.Games.RGC.Components
     {
         /* ------------------------------------------------- */
         #region Member Variables
-        private double updateDelay = 0;
+        private double nextDisplayUpdate = 0;
         SpriteBatch spriteBatch;
         public int Score;
         public int DisplayScore;
@@ -86,7 +86,7 @@ namespace Labs.Games.RGC.Components
 
             // The display ticks at most once every 0.1 s of game time, which rolls it up toward
             // Score.
-            if (updateDelay < gameTime.TotalGameTime.TotalSeconds)
+            if (nextDisplayUpdate < gameTime.TotalGameTime.TotalSeconds)
             {
                 if (DisplayScore < Score)
                 {
@@ -114,7 +114,7 @@ namespace Labs.Games.RGC.Components
                     displayMeasureCentre = displayMeasure * 0.5f;
 
                 }
-                updateDelay = (gameTime.TotalGameTime.TotalSeconds + 0.1);
+                nextDisplayUpdate = (gameTime.TotalGameTime.TotalSeconds + 0.1);
             }
             base.Update(gameTime);
         }

@@ -103,16 +103,16 @@ namespace Labs.Games.RGC.Components
                 // their blend settings.
                 spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
 
-                Vector4 v4 = this.Colour.ToVector4();
+                Vector4 colour = this.Colour.ToVector4();
                 // Only the alpha channel follows the fade; the colour stays Colour's RGB.
-                v4.W = this.Alpha;
+                colour.W = this.Alpha;
 
                 spriteBatch.Draw(
                     white16x16,
                     new Rectangle(
                             0, 0,
                             GraphicsDevice.Viewport.Width, GraphicsDevice.Viewport.Height
-                        ), new Color(v4)
+                        ), new Color(colour)
                     );
 
                 spriteBatch.End();

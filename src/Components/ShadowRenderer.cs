@@ -116,10 +116,10 @@ namespace Labs.Games.RGC.Components
                 Array.Resize(ref instanceTransforms, Shadows.Count);
                 int i = 0;
 
-                foreach (GameEntity r in Shadows)
+                foreach (GameEntity entity in Shadows)
                 {
 
-                    instanceTransforms[i++] = r.ShadowMatrix;
+                    instanceTransforms[i++] = entity.ShadowMatrix;
 
                 }
                 if (i > 0)

@@ -103,7 +103,7 @@ namespace Labs.Games.RGC.Components
         public override void Update(GameTime gameTime)
         {
             float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
-            bool FirstPlasmaSphere = false;
+            bool lookAtSet = false;
 
             
             //go the player railgun...
@@ -128,9 +128,9 @@ namespace Labs.Games.RGC.Components
                     {
                         // Only the first sphere still enabled moves LookAt. With no enabled
                         // sphere, LookAt stays on the player rail gun.
-                        if (!FirstPlasmaSphere)
+                        if (!lookAtSet)
                         {
-                            FirstPlasmaSphere = true;
+                            lookAtSet = true;
                             this.LookAt = pse.AbsolutePosition;
                         }
                     }
@@ -190,9 +190,9 @@ namespace Labs.Games.RGC.Components
 
             
             //Draw the plasma sphere
-            Matrix modelTransforms = bones[this.plasmaball.Meshes[0].ParentBone.Index] * pse.OrientationToPlanet;
-            this.pb_effect_world.SetValue(modelTransforms);
-            this.pb_effect_wvp.SetValue(modelTransforms * this.RGC.MatrixContainer.ViewProjectionMatrix);
+            Matrix sphereWorld = bones[this.plasmaball.Meshes[0].ParentBone.Index] * pse.OrientationToPlanet;
+            this.pb_effect_world.SetValue(sphereWorld);
+            this.pb_effect_wvp.SetValue(sphereWorld * this.RGC.MatrixContainer.ViewProjectionMatrix);
             
             this.plasmaball.Meshes[0].Draw();
 
@@ -241,7 +241,7 @@ namespace Labs.Games.RGC.Components
                 new Vector4(1,1,1,1),       //colour
                 0.5d,                       //life
                 120f,                       //inner blast 
-                9,                          //ollayFrame index
+                9,                          //overlay frame index
                 5f,                         //scale
                 pse.PositionXY,             //PosXY
                 pse.Altitude,               //Alt

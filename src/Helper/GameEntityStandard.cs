@@ -80,9 +80,9 @@ namespace Labs.Games.RGC.Helper
                 int count = 1 + ge.RGC.Rnd.Next(3);
                 for (int i = 0; i < count; i++)
                 {
-                    double thrust = (ge.RGC.Rnd.NextDouble() * 0.75);
+                    double life = (ge.RGC.Rnd.NextDouble() * 0.75);
                     int partCount = 100 + ge.RGC.Rnd.Next(100);
-                    ge.RGC.ExplosionRenderer.SpawnCloudExplosionbyIndexScalePositionXYandAltitude(ge.RGC.Planet.SkyColourVivid, thrust, 20f, 10, partCount, ge.PositionXY, ge.Altitude);
+                    ge.RGC.ExplosionRenderer.SpawnCloudExplosionbyIndexScalePositionXYandAltitude(ge.RGC.Planet.SkyColourVivid, life, 20f, 10, partCount, ge.PositionXY, ge.Altitude);
                     if (ge.DistanceToPlayer < ge.RGC.VisualDistance)
                     {
                         ge.RGC.SoundManager.PlayCue("basshit");

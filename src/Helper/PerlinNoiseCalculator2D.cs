@@ -52,10 +52,10 @@ namespace Labs.Games.RGC.Helper
             int y = (int)iy;
             // Diagonal neighbours weigh 1/16 each, edge neighbours 1/8 each and the centre 1/2,
             // which damps cell-to-cell jumps.
-            float fSmoothed_1 = (Noise(x - 1, y - 1) + Noise(x + 1, y - 1) + Noise(x - 1, y + 1) + Noise(x + 1, y + 1)) / 16;
-            float fSmoothed_2 = (Noise(x - 1, y) + Noise(x + 1, y) + Noise(x, y - 1) + Noise(x, y + 1)) / 8;
-            float fSmoothed_3 = Noise(x, y) / 2;
-            return fSmoothed_1 + fSmoothed_2 + fSmoothed_3;
+            float corners = (Noise(x - 1, y - 1) + Noise(x + 1, y - 1) + Noise(x - 1, y + 1) + Noise(x + 1, y + 1)) / 16;
+            float sides = (Noise(x - 1, y) + Noise(x + 1, y) + Noise(x, y - 1) + Noise(x, y + 1)) / 8;
+            float centre = Noise(x, y) / 2;
+            return corners + sides + centre;
         }
 
         private float InterpolatedNoise(float x, float y)
@@ -102,21 +102,21 @@ namespace Labs.Games.RGC.Helper
             float frequency;
             float amplitude;
             
-            float pn = 0;
+            float amplitudeSum = 0;
             // With 5 octaves and persistence 0.25, frequencies run 1, 2, 4, 8, 16 and amplitudes
-            // run 1, 0.25, 0.0625 and so on, so pn comes to about 1.332.
+            // run 1, 0.25, 0.0625 and so on, so amplitudeSum comes to about 1.332.
             for (float i = 0; i <= n; i++)
             {
                 frequency = (float)System.Math.Pow(2, i);
                 amplitude = (float)System.Math.Pow(p, i);
 
-                pn = pn + amplitude;
+                amplitudeSum = amplitudeSum + amplitude;
                 total = total + InterpolatedNoise(position.X * frequency, position.Y * frequency) * amplitude;
             }
 
             // Dividing by the summed amplitudes keeps the result in the range of a single octave,
             // however many octaves there are.
-            return total / pn;
+            return total / amplitudeSum;
         }
 
         private float persistence = 1f / 4f;

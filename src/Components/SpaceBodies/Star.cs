@@ -30,9 +30,9 @@ namespace Labs.Games.RGC.Components.SpaceBodies
         Model starModel;
 
         Matrix worldMatrix;
-        Vector3 galacticePosition;
+        Vector3 galacticPosition;
 
-        Dictionary<int, VertexPositionTexture[]> vpcList;
+        Dictionary<int, VertexPositionTexture[]> vptList;
         Vector3[] shardOrientation;
 
         #region Properties
@@ -57,13 +57,13 @@ namespace Labs.Games.RGC.Components.SpaceBodies
 
         public Vector3 GalacticPosition
         {
-            get { return galacticePosition; }
-            set { galacticePosition = value; }
+            get { return galacticPosition; }
+            set { galacticPosition = value; }
         }
-        public Dictionary<int, VertexPositionTexture[]> VPCList
+        public Dictionary<int, VertexPositionTexture[]> VPTList
         {
-            get { return vpcList; }
-            set { vpcList = value; }
+            get { return vptList; }
+            set { vptList = value; }
         }
         public Vector3[] ShardOrientation
         {
@@ -135,28 +135,28 @@ namespace Labs.Games.RGC.Components.SpaceBodies
             VertexDeclaration = new VertexDeclaration(GraphicsDevice, VertexPositionTexture.VertexElements);
 
             // Compute random sample
-            int randomSample = 48 + (int)Randomiser.GetRandomValueScaled(STAR_LIGHTSHARDS_RND_ID, 16);
+            int shardCount = 48 + (int)Randomiser.GetRandomValueScaled(STAR_LIGHTSHARDS_RND_ID, 16);
             
-            VPCList = new Dictionary<int, VertexPositionTexture[]>();
-            ShardOrientation = new Vector3[randomSample];
+            VPTList = new Dictionary<int, VertexPositionTexture[]>();
+            ShardOrientation = new Vector3[shardCount];
 
             // Shards generator
-            for (int i = 0; i < randomSample; i++)
+            for (int i = 0; i < shardCount; i++)
             {
-                VertexPositionTexture[] vpc = new VertexPositionTexture[6];
+                VertexPositionTexture[] vpt = new VertexPositionTexture[6];
                 
                 // Three separate calls with the same id give the tip corners; they match only if
                 // the randomiser returns the same value for a repeated id.
-                vpc[0] = new VertexPositionTexture(new Vector3(-4000.0f, 100000f + Randomiser.GetRandomValueScaled(STAR_LIGHTSHARDS_RND_ID + i, 100000f), 0.0f), new Vector2(0.0f, 0.0f));
-                vpc[1] = new VertexPositionTexture(new Vector3(4000.0f, 100000f + Randomiser.GetRandomValueScaled(STAR_LIGHTSHARDS_RND_ID + i, 100000f), 0.0f), new Vector2(1.0f, 0.0f));
+                vpt[0] = new VertexPositionTexture(new Vector3(-4000.0f, 100000f + Randomiser.GetRandomValueScaled(STAR_LIGHTSHARDS_RND_ID + i, 100000f), 0.0f), new Vector2(0.0f, 0.0f));
+                vpt[1] = new VertexPositionTexture(new Vector3(4000.0f, 100000f + Randomiser.GetRandomValueScaled(STAR_LIGHTSHARDS_RND_ID + i, 100000f), 0.0f), new Vector2(1.0f, 0.0f));
                 // The base sits at the star's centre and the tip lies 100000 to 200000 units out,
                 // so each shard reads as a ray from the core.
-                vpc[2] = new VertexPositionTexture(new Vector3(-4000.0f, 0.0f, 0.0f), new Vector2(0.0f, 1.0f));
-                vpc[3] = new VertexPositionTexture(new Vector3(4000.0f, 100000f + Randomiser.GetRandomValueScaled(STAR_LIGHTSHARDS_RND_ID + i, 100000f), 0.0f), new Vector2(1.0f, 0.0f));
-                vpc[4] = new VertexPositionTexture(new Vector3(4000.0f, 0.0f, 0.0f), new Vector2(1.0f, 1.0f));
-                vpc[5] = new VertexPositionTexture(new Vector3(-4000.0f, 0.0f, 0.0f), new Vector2(0.0f, 1.0f));                
+                vpt[2] = new VertexPositionTexture(new Vector3(-4000.0f, 0.0f, 0.0f), new Vector2(0.0f, 1.0f));
+                vpt[3] = new VertexPositionTexture(new Vector3(4000.0f, 100000f + Randomiser.GetRandomValueScaled(STAR_LIGHTSHARDS_RND_ID + i, 100000f), 0.0f), new Vector2(1.0f, 0.0f));
+                vpt[4] = new VertexPositionTexture(new Vector3(4000.0f, 0.0f, 0.0f), new Vector2(1.0f, 1.0f));
+                vpt[5] = new VertexPositionTexture(new Vector3(-4000.0f, 0.0f, 0.0f), new Vector2(0.0f, 1.0f));                
 
-                VPCList.Add(i, vpc);                
+                VPTList.Add(i, vpt);                
 
                 // Start angles in radians, up to 10 on each axis, so shards spread in every
                 // direction; these ids are separate from the length ids.
@@ -259,9 +259,9 @@ namespace Labs.Games.RGC.Components.SpaceBodies
                 foreach (EffectPass pass in BasicEffect.CurrentTechnique.Passes)
                 {
                     pass.Begin();
-                    // Two triangles from the six vertices; VPCList[i] throws if shards were not
+                    // Two triangles from the six vertices; VPTList[i] throws if shards were not
                     // generated for this index.
-                    this.GraphicsDevice.DrawUserPrimitives(PrimitiveType.TriangleList, VPCList[i], 0, 2);
+                    this.GraphicsDevice.DrawUserPrimitives(PrimitiveType.TriangleList, VPTList[i], 0, 2);
                     pass.End();
                 }
 

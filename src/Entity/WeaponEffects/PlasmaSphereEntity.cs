@@ -94,10 +94,10 @@ namespace Labs.Games.RGC.Entity.WeaponEffects
             // bounding radius from the centre, and never during the final growth phase.
             if ((RGC.Rnd.Next(16) == 1) && (Reveal < 0.9f))
             {
-                float Distance = (BoundingSphereRadius * 0.5f) + (float)(RGC.Rnd.NextDouble() * BoundingSphereRadius * 0.5f);
-                double Time = RGC.Rnd.NextDouble() * 0.5d;
+                float blastDistance = (BoundingSphereRadius * 0.5f) + (float)(RGC.Rnd.NextDouble() * BoundingSphereRadius * 0.5f);
+                double life = RGC.Rnd.NextDouble() * 0.5d;
 
-                RGC.ExplosionRenderer.SpawnCloudExplosionbyIndexScalePositionXYandAltitude(Vector4.One, Time, Distance, 9, 5, PositionXY, Altitude, this);
+                RGC.ExplosionRenderer.SpawnCloudExplosionbyIndexScalePositionXYandAltitude(Vector4.One, life, blastDistance, 9, 5, PositionXY, Altitude, this);
 
                 RGC.ScreenFader.Colour = new Color(0.7f, 0.7f, 1.0f, 0.5f);
                 RGC.ScreenFader.Alpha = 0.5f;
