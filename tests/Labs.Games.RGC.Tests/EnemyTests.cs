@@ -36,14 +36,14 @@ namespace Labs.Games.RGC.Tests
         /// <summary>
         /// Calls the actions on every frame of play, counting those frames from 1.
         /// </summary>
-        static FrameAction Playing(RailGunCharlie g, Action<RailGunCharlie> first, Action<RailGunCharlie, int> action)
+        static FrameAction Playing(RailGunCharlie g, Action<RailGunCharlie> before, Action<RailGunCharlie, int> action)
         {
             int frame = 0;
             return new FrameAction(g, 1, r =>
             {
                 if (r.GameState == RailGunCharlie.GameStates.Playing)
                 {
-                    first(r);
+                    before(r);
                     action(r, ++frame);
                 }
             });
